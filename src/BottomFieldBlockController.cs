@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no behaviour of its own.
+/// </summary>
+public class BottomFieldBlockController : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
