@@ -172,7 +172,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         ScriptPopupEyeCatch popeyeCatch = null;
         if (showEyecatch)
         {
-            popeyeCatch = IXVIRO.I.PopupEyecatch(m_PopupParent.transform).GetComponent<ScriptPopupEyeCatch>();
+            popeyeCatch = IXVIRO.I.PopupEyecatch(m_PopupParent.transform, true).GetComponent<ScriptPopupEyeCatch>();
             popeyeCatch.SetPause(true);
         }
 
@@ -333,9 +333,9 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         {
             int valueOfBlock = GameInfo.CurrentMapData.GetAt(posData.x, posData.y, GlobalDefine.Direction.This);
 
-            // A map cell holding -2 is drawn in the fake colour; every other cell starts
+            // A map cell holding -2 is drawn as a blocked cell; every other cell starts
             // uncoloured.
-            var blockState = m_mapController.CreateBlockAt(posData.x, posData.y, GameInfo.CurrentMapData.MapCenterX, GameInfo.CurrentMapData.MapCenterY, (valueOfBlock != -2) ? GlobalDefine.BlockColor.None : GlobalDefine.BlockColor.RedForFake);
+            var blockState = m_mapController.CreateBlockAt(posData.x, posData.y, GameInfo.CurrentMapData.MapCenterX, GameInfo.CurrentMapData.MapCenterY, (valueOfBlock != -2) ? GlobalDefine.BlockColor.None : GlobalDefine.BlockColor.Blocked_Block);
             (blockState as MapBlock).BlockId = blockCount;
             ++blockCount;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using G.Ads;
+using static G.Ads;
 
 public class MainSceneManager : MonoBehaviour, SceneController.ISceneHandler {
     

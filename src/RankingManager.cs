@@ -149,7 +149,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
             Net_ST.I.Call_MailList(this, 0, 1);
             yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result, MSG_TYPE.MAIL_LIST));
 
-            if (_result.IsError == ERROR_TYPE.NONE) {
+            if (_result.IsError == Net_ST.ERROR_TYPE.NONE) {
                 int mail_allCount = int.Parse(_result.m_msg_receive.NextToken());
 
                 if (mail_allCount > 0) {
@@ -246,7 +246,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                             Net_ST.I.Call_MailDel(this, m_rewardMailId);
                             yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 
-                            if (_result.IsError != ERROR_TYPE.NONE) {
+                            if (_result.IsError != Net_ST.ERROR_TYPE.NONE) {
                                 Debug.LogError("네트워크 에러 mList : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                                 break;
                             }
@@ -297,7 +297,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                         Net_ST.I.Call_PrivateValAdd(this, "gem", m_rewardValue);
                         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 
-                        if (_result.IsError != ERROR_TYPE.NONE) {
+                        if (_result.IsError != Net_ST.ERROR_TYPE.NONE) {
                             Debug.LogError("네트워크 에러 pvAdd : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                             breakCount++;
                             if (breakCount > 10) {
@@ -321,7 +321,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                     Net_ST.I.Call_MailDel(this, m_rewardMailId);
                     yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 
-                    if (_result.IsError != ERROR_TYPE.NONE) {
+                    if (_result.IsError != Net_ST.ERROR_TYPE.NONE) {
                         Debug.LogError("네트워크 에러 mGet : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                         breakCount++;
                         if (breakCount > 10) {
@@ -340,7 +340,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                     Net_ST.I.Call_PrivateValGet(this, "score_week");
                     yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 
-                    if (_result.IsError != ERROR_TYPE.NONE) {
+                    if (_result.IsError != Net_ST.ERROR_TYPE.NONE) {
                         Debug.LogError("네트워크 에러 mGet : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                         breakCount++;
                         if (breakCount > 10) {
@@ -386,7 +386,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
             Net_ST.I.Call_PrivateValAdd(this, "score_week", PlayerInfo.OfflineRankScore);
             yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, resQue, MSG_TYPE.VALUE_ADD));
 
-            if (resQue.IsError != ERROR_TYPE.NONE) {
+            if (resQue.IsError != Net_ST.ERROR_TYPE.NONE) {
                 Debug.LogError("네트워크 에러 sAD : " + resQue.m_netType + "[" + resQue.m_msg_sand + "]");
             }
             else {
@@ -398,7 +398,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
         Net_ST.I.Call_PrivateValGet(this, "score_week");
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result, MSG_TYPE.VALUE_GET));
 
-        if (_result.IsError != ERROR_TYPE.NONE) {
+        if (_result.IsError != Net_ST.ERROR_TYPE.NONE) {
             Debug.LogError("네트워크 에러 sG : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
         }
 

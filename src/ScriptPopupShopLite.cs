@@ -201,7 +201,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 								IXVIRO.I.FlyItem(this,
 											m_Buy_Target.transform.position,
 											m_Fly_item_target,
-											m_dic_Items[m_Buy_Target]["uid"].ToString());
+											m_dic_Items[m_Buy_Target]["uid"].ToString(), null);
 
 								SetLayout();
 							}

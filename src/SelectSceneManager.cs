@@ -310,7 +310,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
             case (int)ChapterClassType.Basic:
                 {
-                    ChapterList.Chapter[] chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Basic);
+                    var chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Basic);
                     foreach (var chapterInfo in chapterList)
                     {
                         int tempClearCount = PlayerInfo.GetClearCount(chapterInfo.Id);
@@ -322,7 +322,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
             case (int)ChapterClassType.Difficult:
                 {
-                    ChapterList.Chapter[] chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Difficult);
+                    var chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Difficult);
                     foreach (var chapterInfo in chapterList)
                     {
                         int tempClearCount = PlayerInfo.GetClearCount(chapterInfo.Id);
@@ -334,7 +334,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
             case (int)ChapterClassType.Expert:
                 {
-                    ChapterList.Chapter[] chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Expert);
+                    var chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Expert);
                     foreach (var chapterInfo in chapterList)
                     {
                         int tempClearCount = PlayerInfo.GetClearCount(chapterInfo.Id);
@@ -346,7 +346,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
             case (int)ChapterClassType.Challenge:
                 {
-                    ChapterList.Chapter[] chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Challenge);
+                    var chapterList = ChapterList.GetChapterByClassType(ChapterClassType.Challenge);
                     foreach (var chapterInfo in chapterList)
                     {
                         int tempClearCount = PlayerInfo.GetClearCount(chapterInfo.Id);
@@ -669,7 +669,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
     void Update()
     {
-        if (SelectSceneInfo.CurrentSelectType != SelectSceneInfo.SelectType.Chapter)
+        if (SelectSceneInfo.CurrentSelectType != SelectSceneInfo.SelectType.SelectChapterStage)
             return;
 
         switch (m_nowSelectType)

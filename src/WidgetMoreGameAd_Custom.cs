@@ -199,7 +199,7 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 				Net_ST.I.OfferWall_list(_sander, _storeType);
 				yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result, MSG_TYPE.NONE));
 				
-				if (_result.IsError != NET_ERROR_TYPE.OFF)
+				if (_result.IsError != Net_ST.ERROR_TYPE.NONE)
 				{
 					Debug.LogError("네트워크 에러 Check_List_0: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 					IXVIRO.I.Default_Event(this, transform, _result.m_netType, _result.m_msg_receive);
