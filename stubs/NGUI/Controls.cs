@@ -142,17 +142,20 @@ public class UIEventTrigger : MonoBehaviour
 public class UIPlayTween : MonoBehaviour
 {
     public GameObject tweenTarget;
+    public int tweenGroup;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     readonly List<UITweener> mPlaying = new List<UITweener>();
     int mPlayCount;
 
-    /// <summary>Plays every tween forward or in reverse; with no tween, onFinished runs at once.</summary>
+    /// <summary>Plays every tween of its group forward or in reverse; with no tween, onFinished runs
+    /// at once.</summary>
     public void Play(bool forward)
     {
         GameObject go = tweenTarget != null ? tweenTarget : gameObject;
         var tweens = new List<UITweener>();
         Collect(go.transform, tweens);
+        tweens.RemoveAll(t => t.tweenGroup != tweenGroup);
 
         int play = ++mPlayCount;
         mPlaying.Clear();

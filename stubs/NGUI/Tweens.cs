@@ -19,6 +19,8 @@ public abstract class UITweener : MonoBehaviour
     public Style style = Style.Once;
     public float duration = 1f;
     public float delay;
+    /// <summary>A UIPlayTween plays only the tweens of its own group.</summary>
+    public int tweenGroup;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     [SerializeField] float mFactor;
