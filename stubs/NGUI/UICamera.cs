@@ -90,6 +90,7 @@ public class UICamera : MonoBehaviour
     {
         Camera cam = Camera.main;
         Vector3 world = cam != null ? cam.ScreenToWorldPoint(screenPoint) : screenPoint;
+        world.z = -1e4f;
         RaycastHit[] hits = Physics.RaycastAll(world, Vector3.forward);
         GameObject best = null;
         float bestZ = 0f;

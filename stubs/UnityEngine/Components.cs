@@ -1,5 +1,5 @@
 // Stand-in for Unity's built-in components and assets (Unity engine). Physics.RaycastAll hits
-// sphere colliders by world position along the z axis; an AudioSource plays a clip for its length;
+// sphere colliders by world position; an AudioSource plays a clip for its length;
 // an Animation plays for its length; art and sound are blank placeholders; WWW reads file:// paths;
 // SceneManager.LoadScene hands the scene name to the host at the end of the frame.
 using System;
@@ -29,10 +29,11 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>Every enabled sphere collider of an active object whose circle, seen along the
-        /// z axis, holds the origin.</summary>
+        /// <summary>Every enabled sphere collider of an active object that the ray enters; as in
+        /// Unity, a collider holding the origin is not hit.</summary>
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction)
         {
+            Vector3 d = direction / direction.magnitude;
             var hits = new List<RaycastHit>();
             foreach (var go in GameObject.s_all.ToArray())
             {
@@ -42,8 +43,10 @@ namespace UnityEngine
                     if (!(c is SphereCollider sc) || !sc.enabled || sc.m_destroyed) continue;
                     Vector3 center = sc.transform.position, scale = sc.transform.lossyScale;
                     float r = sc.radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
-                    float dx = center.x - origin.x, dy = center.y - origin.y;
-                    if (dx * dx + dy * dy <= r * r) hits.Add(new RaycastHit { collider = sc });
+                    Vector3 oc = center - origin;
+                    float along = oc.x * d.x + oc.y * d.y + oc.z * d.z;
+                    float across = oc.sqrMagnitude - along * along;
+                    if (oc.sqrMagnitude > r * r && along > 0 && across <= r * r) hits.Add(new RaycastHit { collider = sc });
                 }
             }
             return hits.ToArray();
