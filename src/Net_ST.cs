@@ -163,15 +163,12 @@ public class Net_ST
 		public bool m_done;
 	}
 
-	public const string DEFAULT_HOST = "127.0.0.1";
-	public const int DEFAULT_PORT = 7780;
+	private const string DEFAULT_HOST = "127.0.0.1";
+	private const int DEFAULT_PORT = 7780;
 	private const int CONNECT_TIMEOUT_MS = 3000;
 	private const int FRAME_WAIT_MS = 15;
-
-	/// <summary>Seconds of real time a reply is waited for.</summary>
-	public float m_ReceiveTimeout = 5f;
-	/// <summary>Seconds of real time between two tries to connect again, when Connect asked for it.</summary>
-	public float m_RetrySeconds = 3f;
+	private const double RECEIVE_TIMEOUT = 5;			// 답을 기다리는 시간 (초, 실제 시간)
+	private const double RETRY_SECONDS = 3;				// 다시 연결을 시도하는 간격 (초, 실제 시간)
 
 	/// <summary>The login request kept to be sent again when the connection comes back; empty when none.</summary>
 	public string m_Q_LoginMsg = string.Empty;
@@ -235,7 +232,7 @@ public class Net_ST
 		if (m_socket.Open(m_host, m_port, CONNECT_TIMEOUT_MS) == false)
 		{
 			Debug.LogWarning("Net_ST.Connect: no server at " + m_host + ":" + m_port);
-			m_nextRetry = Now + m_RetrySeconds;
+			m_nextRetry = Now + RETRY_SECONDS;
 		}
 	}
 
@@ -460,7 +457,7 @@ public class Net_ST
 	/// <summary>
 	/// Waits for _sender's next reply (of _type, or any when NONE) and fills _result: the reply to
 	/// the oldest request of that sender no one waits for yet, else the next one to come. Without
-	/// a connection it ends at once with OFFLINE; after m_ReceiveTimeout seconds with TIMEOUT.
+	/// a connection it ends at once with OFFLINE; after RECEIVE_TIMEOUT seconds with TIMEOUT.
 	/// </summary>
 	public IEnumerator Receive_Coroutine(MonoBehaviour_Event _sender, QueueObj _result, MSG_TYPE _type = MSG_TYPE.NONE)
 	{
@@ -473,7 +470,7 @@ public class Net_ST
 		_waiter.m_sender = _sender;
 		_waiter.m_type = _type;
 		_waiter.m_result = _result;
-		_waiter.m_deadline = Now + m_ReceiveTimeout;
+		_waiter.m_deadline = Now + RECEIVE_TIMEOUT;
 		foreach (Request _req in m_requests)
 		{
 			if (_req.m_taken == false && _req.m_sender == _sender && (_type == MSG_TYPE.NONE || _req.m_type == _type))
@@ -577,7 +574,7 @@ public class Net_ST
 		_req.m_sender = _sender;
 		_req.m_type = _type;
 		_req.m_text = _text;
-		_req.m_deadline = Now + m_ReceiveTimeout;
+		_req.m_deadline = Now + RECEIVE_TIMEOUT;
 		m_requests.Add(_req);
 		if (IsConnect() == true)
 		{
@@ -624,7 +621,7 @@ public class Net_ST
 		}
 		else if (m_keep == true && m_socket.IsOpen == false && m_socket.IsOpening == false && Now >= m_nextRetry)
 		{
-			m_nextRetry = Now + m_RetrySeconds;
+			m_nextRetry = Now + RETRY_SECONDS;
 			m_socket.Open_Async(m_host, m_port, CONNECT_TIMEOUT_MS);
 		}
 	}

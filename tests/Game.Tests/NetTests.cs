@@ -173,6 +173,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShopListsPricesAndSellsForServerStars()
+        {
+            JoinAndLogin();
+            Call(s => Net_ST.I.Call_PrivateValAdd(s, "gem", 60));
+
+            Assert.Equal("ok", Call(s => Net_ST.I.Call_InvenDB(s)).m_msg_receive.NextToken());
+            Assert.True((bool)Net_ST.I.DIC_JSON_PRICE_DB[101]["is_buy"]);
+            Assert.Equal(50, (int)Net_ST.I.DIC_JSON_PRICE_DB[101]["buy_gem"]);
+            Assert.Equal("ok", Call(s => Net_ST.I.Call_InvenBuy(s, "101:1")).m_msg_receive.NextToken());
+            Assert.Equal("not_enough_gem", Call(s => Net_ST.I.Call_InvenBuy(s, "101:1")).m_msg_receive.NextToken());
+            Assert.Equal(101, (int)Net_ST.I.JSON_INVEN_NOW["item_list"][0]["id"]);
+            Assert.Equal(1, (int)Net_ST.I.JSON_INVEN_NOW["item_list"][0]["count"]);
+        }
+
+        [Fact]
         public void APushedAlertReachesTheAlertForm()
         {
             var form = new Form();
@@ -190,13 +205,14 @@ namespace Game.Tests
             m_server.Stop();
             Net_ST.I.Connect(false, null);
 
+            var sender = new ScriptNet();
             var result = new Net_ST.QueueObj();
-            Net_ST.I.Call_PrivateValGet(new ScriptNet(), "gem");
-            var routine = Net_ST.I.Receive_Coroutine(new ScriptNet(), result);
-            while (routine.MoveNext()) { }
+            Net_ST.I.Call_PrivateValGet(sender, "gem");
 
+            Assert.False(Net_ST.I.Receive_Coroutine(sender, result).MoveNext());
             Assert.False(Net_ST.I.IsConnect());
-            Assert.NotEqual(Net_ST.ERROR_TYPE.NONE, result.IsError);
+            Assert.Equal(Net_ST.ERROR_TYPE.OFFLINE, result.IsError);
+            Assert.Equal("VALUE_GET\tgem", result.m_msg_sand);
         }
     }
 }
