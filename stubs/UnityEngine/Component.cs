@@ -27,6 +27,10 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 
+        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
+
         public void SendMessage(string methodName, object value = null) { m_gameObject.SendMessage(methodName, value); }
 
         internal override void DestroyNow()

@@ -45,7 +45,7 @@ namespace UnityEngine
                     float r = sc.radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
                     Vector3 oc = center - origin;
                     float along = oc.x * d.x + oc.y * d.y + oc.z * d.z;
-                    float across = oc.sqrMagnitude - along * along;
+                    float across = (oc - d * along).sqrMagnitude;
                     if (oc.sqrMagnitude > r * r && along > 0 && across <= r * r) hits.Add(new RaycastHit { collider = sc });
                 }
             }

@@ -128,6 +128,15 @@ namespace UnityEngine
             return m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
         }
 
+        /// <summary>The components of this object and its descendants, active ones unless asked.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            if (includeInactive || m_activeInHierarchy) found.AddRange(GetComponents<T>());
+            foreach (var child in m_transform.m_children) found.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
+            return found.ToArray();
+        }
+
         /// <summary>Finds an active object by name, or by a path of names from a root ("a/b").</summary>
         public static GameObject Find(string name)
         {

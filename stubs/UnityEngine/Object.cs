@@ -47,16 +47,23 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
+            return FindObjectsOfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>The active objects or components of the type, oldest first.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new List<T>();
             foreach (var go in GameObject.s_all.ToArray())
             {
                 if (go.m_destroyed || !go.activeInHierarchy) continue;
-                if (typeof(T) == typeof(GameObject)) return go as T;
+                if (go is T g) found.Add(g);
                 foreach (var c in go.m_components)
                 {
-                    if (c is T t && !c.m_destroyed) return t;
+                    if (c is T t && !c.m_destroyed) found.Add(t);
                 }
             }
-            return null;
+            return found.ToArray();
         }
 
         public static T Instantiate<T>(T original) where T : Object
