@@ -15,6 +15,7 @@ static class Program
                                  call what a button calls, on the newest active script of that
                                  type (or the n-th, counting from 0 in the order they were made)
   back                           the back key
+  type <text>                    type into the newest active input field
   press|drag|release <x> <y>     a touch at a screen point (pixels, 720x1280, origin bottom left)
   pause | resume                 the app goes to the background and comes back
   wait <seconds>                 let time pass
@@ -57,6 +58,9 @@ static class Program
         {
             case "tap":
                 Tap(w[1], w.Skip(2).ToArray());
+                break;
+            case "type":
+                UnityEngine.Object.FindObjectsOfType<UIInput>().Last().value = string.Join(" ", w.Skip(1));
                 break;
             case "back":
                 Input.ReleaseKey(KeyCode.Escape);
