@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,8 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Each test runs on an empty engine, with its own persistent folder for stored
-    /// values.</summary>
+    /// <summary>Each test runs as a new process of the game would: an empty engine, the game's
+    /// static state as it starts, and its own persistent folder for stored values.</summary>
     public abstract class Harness : IDisposable
     {
         protected readonly string PersistentPath;
@@ -17,7 +19,20 @@ namespace Game.Tests
         {
             PersistentPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", PersistentPath);
+            NewProcess();
+        }
+
+        /// <summary>Ends the running game and runs the game's static initializers again, so the next
+        /// start reads everything from storage as a new process does.</summary>
+        protected static void NewProcess()
+        {
+            Net_ST.I.Exit();
             Engine.DestroyScene(true);
+            G.Store.AnswerPaidForTest(false);
+            foreach (Type type in typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && t.TypeInitializer != null))
+            {
+                type.TypeInitializer.Invoke(null, null);
+            }
         }
 
         /// <summary>Steps frames until the condition holds, failing after the given game seconds.</summary>
@@ -32,7 +47,7 @@ namespace Game.Tests
 
         public virtual void Dispose()
         {
-            Engine.DestroyScene(true);
+            NewProcess();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             try { Directory.Delete(PersistentPath, true); } catch (IOException) { }
         }
