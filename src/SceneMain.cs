@@ -581,6 +581,10 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 			{
 				Show_Attendence();
 			}break;
+			case UI_STATE.CALL_GACHA_DETAIL:
+			{
+				SetState(UI_STATE.READY_TOUCH);
+			}break;
 			case UI_STATE.READY_TOUCH:
 			{
 			}break;
@@ -1407,6 +1411,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 
 
 		STD.I.m_myNick = nick;
+		StartCoroutine(Net_ST.I.OFF_Save(new Dictionary<string, string> { { "nick", nick } }));
 		Debug.Log("변경한 닉네임 : " + nick);
 
 		if (callback != null)

@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Notice with an OK button, or a question with OK and Cancel. A button calls the sender's method
-/// by name with its return value, then the popup closes itself.
+/// Notice with an OK button, or a question with OK and Cancel. A button closes the popup, then calls
+/// the sender's method by name with its return value: the popup has left its parent by then, so the
+/// sender may open its next popup there.
 /// </summary>
 public class ScriptPopupOk : MonoBehaviour
 {
@@ -30,6 +31,10 @@ public class ScriptPopupOk : MonoBehaviour
     protected string m_Ok_method;
     protected string m_Cancel_method;
     protected EventDelegate m_Ok_ED;
+
+    private string m_answer_method;
+    private string m_answer_field;
+    private EventDelegate m_answer_ED;
 
     public void init_ok(MonoBehaviour _sender, string _Ok_method, string _Ok_return, string _title, string _text)
     {
@@ -96,25 +101,23 @@ public class ScriptPopupOk : MonoBehaviour
 
     public virtual void Button_OK()
     {
-        if (this.m_UI_SATATE != ScriptPopupOk.UI_STATE.READY_TOUCH)
-        {
-            return;
-        }
-        this.Send(this.m_Ok_method, "m_Ok_return");
-        if (this.m_Ok_ED != null)
-        {
-            this.m_Ok_ED.Execute();
-        }
-        this.Close();
+        this.Answer(this.m_Ok_method, "m_Ok_return", this.m_Ok_ED);
     }
 
     public void Button_CANCEL()
+    {
+        this.Answer(this.m_Cancel_method, "m_Cancel_return", null);
+    }
+
+    private void Answer(string _method, string _returnField, EventDelegate _ed)
     {
         if (this.m_UI_SATATE != ScriptPopupOk.UI_STATE.READY_TOUCH)
         {
             return;
         }
-        this.Send(this.m_Cancel_method, "m_Cancel_return");
+        this.m_answer_method = _method;
+        this.m_answer_field = _returnField;
+        this.m_answer_ED = _ed;
         this.Close();
     }
 
@@ -151,7 +154,14 @@ public class ScriptPopupOk : MonoBehaviour
         if (this.m_sprite_shadow.GetComponent<UISprite>().alpha < 0.1f)
         {
             this.m_UI_SATATE = ScriptPopupOk.UI_STATE.CLOSED;
+            base.transform.parent = null;
             UnityEngine.Object.Destroy(base.gameObject);
+
+            this.Send(this.m_answer_method, this.m_answer_field);
+            if (this.m_answer_ED != null)
+            {
+                this.m_answer_ED.Execute();
+            }
         }
     }
 }

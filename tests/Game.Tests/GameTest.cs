@@ -23,10 +23,15 @@ namespace Game.Tests
             }
             Environment.SetEnvironmentVariable("GAME_SERVER_PORT", online ? GameServer.Port.ToString() : "1");
             GameStart.Load("CiScene");
-            var main = The<SceneMain>();
-            StepUntil(() => main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH);
-            Run(1f);
-            return main;
+            WaitMainMenu();
+            return The<SceneMain>();
+        }
+
+        /// <summary>Waits until the main menu takes touches again.</summary>
+        protected static void WaitMainMenu()
+        {
+            StepUntil(() => The<SceneMain>() != null && The<SceneMain>().m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && !SceneController.IsLoading);
+            Run(0.5f);
         }
 
         /// <summary>Ends this run of the game and starts it again, as a player does.</summary>
@@ -42,13 +47,12 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault();
         }
 
-        /// <summary>Calls what a button calls on the newest active script of the type, then lets a
-        /// second pass.</summary>
+        /// <summary>Calls what a button calls on the newest active script of the type (once it is
+        /// there and, for a popup, has opened), then lets a second pass.</summary>
         protected static void Tap<T>(Action<T> button) where T : Component
         {
-            T script = The<T>();
-            Assert.True(script != null, "no active " + typeof(T).Name);
-            button(script);
+            StepUntil(() => The<T>() != null && (!(The<T>() is ScriptPopupOk popup) || popup.m_UI_SATATE == ScriptPopupOk.UI_STATE.READY_TOUCH), 5f);
+            button(The<T>());
             Run(1f);
         }
 
@@ -118,7 +122,7 @@ namespace Game.Tests
             Run(0.5f);
         }
 
-        /// <summary>Puts every real piece of the stage on its place.</summary>
+        /// <summary>Puts every real piece of the stage on its place, and waits for the clear popup.</summary>
         protected static void SolveStage()
         {
             MapData map = GameInfo.CurrentMapData;
@@ -126,6 +130,8 @@ namespace Game.Tests
             {
                 DragPiece(id);
             }
+            StepUntil(() => The<GameClearPopup>() != null);
+            Run(5f);
         }
 
         public override void Dispose()

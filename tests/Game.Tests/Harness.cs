@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     /// <summary>Each test runs as a new process of the game would: an empty engine, the game's
     /// static state as it starts, and its own persistent folder for stored values.</summary>
-    public abstract class Harness : IDisposable
+    public abstract unsafe class Harness : IDisposable
     {
         protected readonly string PersistentPath;
 
@@ -22,16 +22,23 @@ namespace Game.Tests
             NewProcess();
         }
 
-        /// <summary>Ends the running game and runs the game's static initializers again, so the next
-        /// start reads everything from storage as a new process does.</summary>
+        /// <summary>Ends the running game and gives the game's static fields the values a new process
+        /// starts with, so the next start reads everything from storage as a new process does. The
+        /// runtime runs a static constructor only once, so it is called here through its code
+        /// pointer.</summary>
         protected static void NewProcess()
         {
             Net_ST.I.Exit();
             Engine.DestroyScene(true);
             G.Store.AnswerPaidForTest(false);
-            foreach (Type type in typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && t.TypeInitializer != null))
+            var types = typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToList();
+            foreach (var field in types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
             {
-                type.TypeInitializer.Invoke(null, null);
+                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            }
+            foreach (Type type in types.Where(t => t.TypeInitializer != null))
+            {
+                ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
             }
         }
 

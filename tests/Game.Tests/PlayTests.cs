@@ -17,8 +17,6 @@ namespace Game.Tests
             Assert.Equal(GameInfo.CurrentMapData.GetPieceIdList().Count, UnityEngine.Object.FindObjectsOfType<BlockController>().Count(c => c.CurrentType == BlockController.ControllerType.BottomListBlock_Enable));
 
             SolveStage();
-            StepUntil(() => The<GameClearPopup>() != null);
-            Run(5f);
             Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "Star"));
             Assert.Equal(1, PlayerInfo.GetClearCount(1));
 
