@@ -70,6 +70,9 @@ namespace Game.Tests
             Assert.Equal("1/100", Text(Chapter(1), "m_ChapterClearCount"));
             Assert.Equal("1/2000", Label("m_ClearCountText"));
             Assert.Equal(new[] { "Basic", "Di", "Ex", "Ch" }, Labels("m_Text"));
+            var page = Enumerable.Range(1, 20).Select(id => Chapter(id).transform.localPosition).ToList();
+            Assert.Equal(4, page.Select(p => p.x).Distinct().Count());
+            Assert.Equal(6, page.Select(p => p.y).Distinct().Count());  // 20 buttons and the banner, 4 a row
 
             Tap<SelectSceneManager>(s => s.RightArrowClicked());
             Assert.Equal(1, SelectSceneInfo.CurrentChapterPageIndex);
