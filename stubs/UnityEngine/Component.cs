@@ -151,12 +151,6 @@ namespace UnityEngine
 
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get
@@ -234,11 +228,6 @@ namespace UnityEngine
                 position = worldPos;
                 m_localScale = p == null ? worldScale : Divide(worldScale, p.lossyScale);
             }
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         }
 
         public void SetSiblingIndex(int index)

@@ -56,9 +56,8 @@ namespace UnityEngine
     public sealed class Rigidbody : Component
     {
         public float drag;
-        public Vector3 velocity;
 
-        public void AddForce(Vector3 force) { velocity += force; }
+        public void AddForce(Vector3 force) { }
 
         public void AddTorque(float x, float y, float z) { }
     }
@@ -237,8 +236,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return false; } }
 
         public string text { get { return m_bytes == null ? "" : new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); } }
-
-        public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
 
         public Texture2D texture
         {

@@ -93,8 +93,6 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 euler) { return new Quaternion { m_euler = euler }; }
 
         public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }
-
-        public Vector3 eulerAngles { get { return m_euler; } }
     }
 
     public struct Color
@@ -109,7 +107,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white { get { return new Color(1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0); } }
         public static Color red { get { return new Color(1, 0, 0); } }
         public static Color green { get { return new Color(0, 1, 0); } }
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f); } }
@@ -154,7 +151,6 @@ namespace UnityEngine
         public static float Abs(float value) { return Math.Abs(value); }
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }

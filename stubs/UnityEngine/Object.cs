@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             return FindObjectsOfType<T>().FirstOrDefault();

@@ -141,12 +141,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             File.WriteAllText(s_file, JsonConvert.SerializeObject(Values, Formatting.Indented));
