@@ -13,7 +13,8 @@ static class Program
     const string Help = @"commands:
   tap <Script>[:n].<Method> [args]
                                  call what a button calls, on the newest active script of that
-                                 type (or the n-th, counting from 0 in the order they were made)
+                                 type (or the n-th, counting from 0 in the order they were made);
+                                 a single text argument may hold spaces
   back                           the back key
   type <text>                    type into the newest active input field
   press|drag|release <x> <y>     a touch at a screen point (pixels, 720x1280, origin bottom left)
@@ -116,8 +117,15 @@ static class Program
         var scripts = Active().SelectMany(go => go.GetComponents<MonoBehaviour>()).Where(c => c.GetType().Name == typeName).ToList();
         MonoBehaviour script = index < 0 ? scripts.LastOrDefault() : scripts.ElementAtOrDefault(index);
         if (script == null) throw new ArgumentException("no active " + typeName);
-        MethodInfo method = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+        var methods = script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == methodName).ToList();
+        MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Length);
+        if (method == null && args.Length > 1)
+        {
+            // One text with spaces, such as a chapter name chosen in a list.
+            method = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
+            args = new[] { string.Join(" ", args) };
+        }
+        if (method == null) throw new ArgumentException("no " + typeName + "." + methodName + " taking " + args.Length + " argument(s)");
         object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
         method.Invoke(script, values);
     }
