@@ -13,7 +13,7 @@ using Dir = GlobalDefine.Direction;
 namespace Game.Tests
 {
     /// <summary>The library-like jobs, called as the game's own callers call them.</summary>
-    public class LibraryTests : FreshGameTest
+    public class LibraryTests : GameTest
     {
         sealed class Sender : MonoBehaviour
         {
@@ -177,6 +177,7 @@ namespace Game.Tests
             Run(1f);
             text.GetComponent<ScriptPopupText>().Button_OK();
             ok.Button_OK();
+            Run(1f);
             Assert.True(done);
             Assert.Equal("ok_name|ab", sender.Heard.Last());
 

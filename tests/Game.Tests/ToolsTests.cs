@@ -1,12 +1,8 @@
-using Activator = System.Activator;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 namespace Game.Tests
@@ -15,34 +11,10 @@ namespace Game.Tests
     /// the game's static state back. This does it for what the jobs tested here read, as a new
     /// process has it: the singletons, the selection, the progress caches, the roulette table, the
     /// music flag and the back-key relay.</summary>
-    public abstract class FreshGameTest : GameTest
+    /// <summary>The map-creation tool, the "more games" widget, the back key and pause events, the
+    /// sound service and the chapter tabs, run from the game's start.</summary>
+    public class ToolsTests : GameTest
     {
-        const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-
-        protected FreshGameTest()
-        {
-            Fresh();
-        }
-
-        protected new SceneMain Restart(bool online = false)
-        {
-            NewProcess();
-            Fresh();
-            return Boot(online);
-        }
-
-        static void Fresh()
-        {
-            FreshStatics();
-            Object.DontDestroyOnLoad(new GameObject("GlobalInputManagerSlave").AddComponent<IOSlave>().gameObject);
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            FreshStatics();
-        }
-
         /// <summary>The head of a PNG of the given size: all the stand-in reads of an image.</summary>
         protected static void WritePng(string file, int width, int height)
         {
@@ -57,30 +29,6 @@ namespace Game.Tests
             File.WriteAllBytes(file, png);
         }
 
-        static void FreshStatics()
-        {
-            typeof(Net_ST).GetField("instance", Statics).SetValue(null, null);
-            typeof(STD).GetField("instance", Statics).SetValue(null, null);
-            typeof(IXVIRO).GetField("instance", Statics).SetValue(null, Activator.CreateInstance(typeof(IXVIRO), true));
-            typeof(SceneController).GetField("m_isLoading", Statics).SetValue(null, false);
-            typeof(SceneMain).GetField("playBGM", Statics).SetValue(null, false);
-            typeof(ScriptPopupRoulette).GetField("m_percentList", Statics).SetValue(null, null);
-            typeof(ScriptPopupRoulette).GetField("m_percentFullValue", Statics).SetValue(null, 0);
-            ((IDictionary)typeof(PlayerInfo).GetField("ChapterClearCount", Statics).GetValue(null)).Clear();
-            ((IDictionary)typeof(StageInfo).GetField("m_StarCountDic", Statics).GetValue(null)).Clear();
-            SelectSceneInfo.CurrentSelectType = SelectSceneInfo.SelectType.SelectChapterStage;
-            SelectSceneInfo.CurrentChapterPageIndex = SelectSceneInfo.CurrentChapterId = SelectSceneInfo.CurrentStagePageIndex = -1;
-            GlobalInputManager.BackKeyEvent = new UnityEvent();
-            GlobalInputManager.AppResumeEvent = new UnityEvent();
-            GlobalInputManager.IsAppPaused = false;
-            GlobalInputManager.AppPauseCheck = true;
-        }
-    }
-
-    /// <summary>The map-creation tool, the "more games" widget, the back key and pause events, the
-    /// sound service and the chapter tabs, run from the game's start.</summary>
-    public class ToolsTests : FreshGameTest
-    {
         static Transform Named(string name)
         {
             return Object.FindObjectsOfType<Transform>().Last(t => t.name == name);
