@@ -393,7 +393,10 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 		MolPayStoreManager store = G.Store.GetMolPayStore();
 		store.BuyMolPinPay(100.0f, "Star", result => {
 			if (result.IsSuccess) {
-				
+				Net_ST.I.INVEN_GEM += result.VirtualCurrencyAmount;
+				Dictionary<string, string> _data = new Dictionary<string, string>();
+				_data.Add("gem", Net_ST.I.INVEN_GEM.ToString());
+				StartCoroutine(Net_ST.I.OFF_Save(_data, null, false));
 			}
 
 			IXVIRO.I.PopupOk(this, transform, "별 구매", result.IsSuccess ? result.VirtualCurrencyAmount.ToString() : "실패");
