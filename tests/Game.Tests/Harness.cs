@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace Game.Tests
 {
     /// <summary>Each test runs as a new process of the game would: an empty engine, the game's
     /// static state as it starts, and its own persistent folder for stored values.</summary>
-    public abstract unsafe class Harness : IDisposable
+    public abstract class Harness : IDisposable
     {
         protected readonly string PersistentPath;
 
@@ -24,8 +25,7 @@ namespace Game.Tests
 
         /// <summary>Ends the running game and gives the game's static fields the values a new process
         /// starts with, so the next start reads everything from storage as a new process does. The
-        /// runtime runs a static constructor only once, so it is called here through its code
-        /// pointer.</summary>
+        /// runtime runs a static constructor only once by itself, so it is called here directly.</summary>
         protected static void NewProcess()
         {
             Net_ST.I.Exit();
@@ -38,7 +38,11 @@ namespace Game.Tests
             }
             foreach (Type type in types.Where(t => t.TypeInitializer != null))
             {
-                ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
+                var rerun = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                ((Action)rerun.CreateDelegate(typeof(Action)))();
             }
         }
 

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The star shop (J11 to J19), played from the main menu.</summary>
-    public class ShopTests : FreshGameTest
+    public class ShopTests : GameTest
     {
         static ScriptPopupShopLite Shop()
         {
@@ -39,10 +39,7 @@ namespace Game.Tests
         void Language(SystemLanguage language)
         {
             Application.systemLanguage = language;
-            Net_ST.I.Exit();
-            typeof(Net_ST).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             NewProcess();
-            Fresh();
         }
 
         public override void Dispose()
