@@ -361,6 +361,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
 
                 ScriptPopupAchievement.AddValue_NoSendServer(ScriptPopupAchievement.AchievementType.GetRankReward, 1);
                 var _data = new Dictionary<string, string>();
+                _data.Add("gem", Net_ST.I.INVEN_GEM.ToString());
                 _data.Add("achiev_info", ScriptPopupAchievement.ToJsonString());
                 StartCoroutine(Net_ST.I.OFF_Save(_data, null, false));
             }
