@@ -27,7 +27,7 @@ namespace Game.Tests
             Assert.Equal("Daily Quest", Label("m_MapNameObject"));
             Assert.Equal(ChapterClassType.Basic, GameInfo.CurrentBaseData.ParentChapter.ChapterClass);
 
-            Clear();
+            SolveStage();
             Assert.Equal("Bonus  1 Hint!", Label("m_RewardItemText"));
             Assert.Equal(1, Net_ST.I.INVEN_HINT);
             Tap<GameClearPopup>(p => p.DailyRewardOkButtonClicked());
@@ -59,7 +59,7 @@ namespace Game.Tests
             TapCard(1);
             WaitGame();
             Assert.Equal(ChapterClassType.Difficult, GameInfo.CurrentBaseData.ParentChapter.ChapterClass);
-            Clear();
+            SolveStage();
             Assert.Equal("Bonus  2 Hint!", Label("m_RewardItemText"));
             Assert.Equal(2, Net_ST.I.INVEN_HINT);
         }
@@ -100,7 +100,7 @@ namespace Game.Tests
             GameServer.CloseWeek();
             GameServer.SendMail(Uid("me"), "admin", "Hello", "welcome");
             Back();
-            MenuReady();
+            WaitMainMenu();
 
             Tap<SceneMain>(m => m.Show_Ranking());
             StepUntil(() => Label("m_RankingRewardVal") == "400");
@@ -132,7 +132,7 @@ namespace Game.Tests
             Assert.Equal(ChapterClassType.Basic, GameInfo.CurrentBaseData.ParentChapter.ChapterClass);
 
             // A fast clear earns the level's best reward and ranks the player: the arrow points up.
-            Clear();
+            SolveStage();
             Assert.Equal("Score : 30", Label("m_RankingScoreText"));
             Assert.Equal("My Rank : 2", Label("m_MyRankText"));
             Assert.Equal("arrow_up", Arrow().spriteName);
@@ -141,7 +141,7 @@ namespace Game.Tests
             // The next game keeps the second place: no arrow.
             Tap<GameClearPopup>(p => p.OnNextButton());
             StepUntil(() => Label("m_MapNameObject") == "Score - 30");
-            Clear();
+            SolveStage();
             Assert.Equal("Score : 60", Label("m_RankingScoreText"));
             Assert.Null(Arrow());
 
@@ -164,7 +164,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "+50", "+100" }, Labels("m_Text"));
 
             Run(125f);
-            Clear();
+            SolveStage();
             Assert.Equal("Offline Score : 1050", Label("m_RankingScoreText"));
             Assert.Equal("My Rank : -", Label("m_MyRankText"));
 
@@ -182,7 +182,7 @@ namespace Game.Tests
             Tap<RankingManager>(r => r.StartGameButtonClicked());
             WaitGame();
             GameServer.Maintenance("check");
-            Clear();
+            SolveStage();
             StepUntil(() => Label("m_titleLabel") == "Could not reach the server");
             Assert.Null(Label("m_RankingScoreText"));
             Tap<ScriptPopupOk>(p => p.Button_OK());
@@ -241,19 +241,6 @@ namespace Game.Tests
         static void WaitGame()
         {
             StepUntil(() => GameManager.GetInstance != null && !SceneController.IsLoading && The<ScriptPopupEyeCatch>() == null);
-            Run(0.5f);
-        }
-
-        static void Clear()
-        {
-            SolveStage();
-            StepUntil(() => The<GameClearPopup>() != null);
-            Run(5f);
-        }
-
-        static void MenuReady()
-        {
-            StepUntil(() => The<SceneMain>() != null && The<SceneMain>().m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && !SceneController.IsLoading);
             Run(0.5f);
         }
 
