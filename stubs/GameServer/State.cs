@@ -164,11 +164,11 @@ namespace GameServer
             s.Prices.Add(new PriceItem { Uid = 101, IsBuy = true, BuyGem = 50 });
             s.Prices.Add(new PriceItem { Uid = 102, IsBuy = true, BuyGem = 120 });
 
-            var starter = new Package { Pid = "pak_1", Name = "Starter Pack", BuyGem = 300, CostPer = 30, Until = now.Date.AddDays(30), ImgUrl = "pakage/pak_1.png" };
+            var starter = new Package { Pid = "pak_1", Name = "Starter Pack", BuyGem = 300, CostPer = 30, Until = now.Date.AddDays(30), ImgUrl = Image("pak_1.png") };
             starter.Items.Add(new KeyValuePair<int, int>(101, 10));
             starter.Items.Add(new KeyValuePair<int, int>(102, 1));
             s.Packages.Add(starter);
-            var weekly = new Package { Pid = "pak_2", Name = "Hint Bundle", BuyGem = 180, CostPer = 20, Until = now.Date.AddDays(7), ImgUrl = "pakage/pak_2.png" };
+            var weekly = new Package { Pid = "pak_2", Name = "Hint Bundle", BuyGem = 180, CostPer = 20, Until = now.Date.AddDays(7), ImgUrl = Image("pak_2.png") };
             weekly.Items.Add(new KeyValuePair<int, int>(101, 5));
             s.Packages.Add(weekly);
 
@@ -179,12 +179,19 @@ namespace GameServer
                 new GachaEntry { ItemId = 102, Count = 1, Weight = 20 },
             };
 
-            s.OfferWall.Add(new OfferWallEntry { Store = "google", AppId = "com.example.hexagarden", Title = "Hexa Garden", ImageUrl = "offerwall/more_1.png", Kind = "puzzle" });
-            s.OfferWall.Add(new OfferWallEntry { Store = "google", AppId = "com.example.tilecastle", Title = "Tile Castle", ImageUrl = "offerwall/more_2.png", Kind = "puzzle" });
-            s.OfferWall.Add(new OfferWallEntry { Store = "apple", AppId = "100000001", Title = "Hexa Garden", ImageUrl = "offerwall/more_1.png", Kind = "puzzle" });
+            s.OfferWall.Add(new OfferWallEntry { Store = "google", AppId = "com.example.samplegame1", Title = "Sample Game 1", ImageUrl = Image("more_1.png"), Kind = "puzzle" });
+            s.OfferWall.Add(new OfferWallEntry { Store = "google", AppId = "com.example.samplegame2", Title = "Sample Game 2", ImageUrl = Image("more_2.png"), Kind = "puzzle" });
+            s.OfferWall.Add(new OfferWallEntry { Store = "apple", AppId = "100000001", Title = "Sample Game 1", ImageUrl = Image("more_1.png"), Kind = "puzzle" });
 
             s.WeekEnd = NextWeekStart(now);
             return s;
+        }
+
+        /// <summary>A blank placeholder image shipped beside the server, as a file:// address: the
+        /// game and its server stand-in run on the same machine.</summary>
+        static string Image(string name)
+        {
+            return "file://" + System.IO.Path.Combine(AppContext.BaseDirectory, "images", name);
         }
 
         /// <summary>The next Monday 00:00 (UTC) after the given time.</summary>
