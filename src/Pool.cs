@@ -9,9 +9,12 @@ public abstract class Pool<T> where T : class
 {
 	protected List<T> m_ObjectList = new List<T>();
 
+	/// <summary>
+	/// Items already made stay in the list, so a pool set up again reuses them instead of leaving
+	/// them active outside it.
+	/// </summary>
 	public void Initialize()
 	{
-		m_ObjectList.Clear();
 	}
 
 	public T Get(int index)
