@@ -122,7 +122,8 @@ namespace Game.Tests
             Run(0.5f);
         }
 
-        /// <summary>Puts every real piece of the stage on its place, and waits for the clear popup.</summary>
+        /// <summary>Puts every real piece of the stage on its place, and waits for the clear popup (or
+        /// the bonus popup before it).</summary>
         protected static void SolveStage()
         {
             MapData map = GameInfo.CurrentMapData;
@@ -130,7 +131,7 @@ namespace Game.Tests
             {
                 DragPiece(id);
             }
-            StepUntil(() => The<GameClearPopup>() != null);
+            StepUntil(() => The<GameClearPopup>() != null || The<StageBonusPopup>() != null);
             Run(5f);
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -14,44 +12,10 @@ namespace Game.Tests
     /// has pieces 1 to 3 and no blocked cell; stage 41 has a blocked cell and a fake piece 4.</summary>
     public abstract class StageTest : GameTest
     {
-        protected StageTest()
-        {
-            ResetStatics();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            ResetStatics();
-        }
-
-        /// <summary>Gives the game's static fields the values a new process starts with, as the
-        /// driver's NewProcess means to: on this runtime ConstructorInfo.Invoke does not run a type
-        /// initializer a second time, and fields without an initializer have none to run, so without
-        /// this the chosen chapter, the cached clear counts, stars and timer table and the ad pacing
-        /// of one test reach the next.</summary>
-        static void ResetStatics()
-        {
-            foreach (System.Type type in typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly))
-                {
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-                }
-                if (type.TypeInitializer == null) continue;
-                var init = new DynamicMethod("init", null, System.Type.EmptyTypes, type.Module, true);
-                ILGenerator il = init.GetILGenerator();
-                il.Emit(OpCodes.Call, type.TypeInitializer);
-                il.Emit(OpCodes.Ret);
-                ((Action)init.CreateDelegate(typeof(Action)))();
-            }
-        }
-
         /// <summary>Ends this run of the game, changes what is stored and starts the game again.</summary>
         protected void StartAgain(Action store, bool online = false)
         {
             NewProcess();
-            ResetStatics();
             store();
             Boot(online);
         }
