@@ -74,8 +74,6 @@ namespace Game.Tests
         {
             Run(seconds);
             SolveStage();
-            StepUntil(() => The<GameClearPopup>() != null || The<StageBonusPopup>() != null);
-            Run(3f);
         }
 
         /// <summary>The piece whose place a hint shows.</summary>
