@@ -55,7 +55,9 @@ public class Net_ST
 	//============================================================
 	/// <summary>
 	/// Keeps each value under "OFF_" + its name, then runs the callback. Saving "gem" or "hint" also
-	/// sets INVEN_GEM or INVEN_HINT, since callers save a new total without always setting the counter.
+	/// sets INVEN_GEM or INVEN_HINT, since callers save a new total without always setting the counter;
+	/// while connected, a "gem" total is also the server's "gem": the server and the device count one
+	/// number of stars.
 	/// </summary>
 	public IEnumerator OFF_Save(Dictionary<string, string> _data, Action _callback = null, bool _flag = true)
 	{
@@ -66,7 +68,13 @@ public class Net_ST
 				SAVETEXT("OFF_" + _pair.Key, _pair.Value);
 				switch (_pair.Key)
 				{
-					case "gem": INVEN_GEM = int.Parse(_pair.Value); break;
+					case "gem":
+						INVEN_GEM = int.Parse(_pair.Value);
+						if (IsConnect() == true)
+						{
+							Send(null, MSG_TYPE.VALUE_SET, "gem", _pair.Value);		// 서버의 별도 같은 수로
+						}
+						break;
 					case "hint": INVEN_HINT = int.Parse(_pair.Value); break;
 				}
 			}
@@ -565,7 +573,8 @@ public class Net_ST
 	}
 
 	/// <summary>
-	/// Sends a request as it travels: "seq \t TYPE \t tokens..." (_text is all but the seq).
+	/// Sends a request as it travels: "seq \t TYPE \t tokens..." (_text is all but the seq). A login is
+	/// followed by the stars saved on this device, so the server counts the stars earned offline.
 	/// </summary>
 	private void Send_Text(MonoBehaviour_Event _sender, MSG_TYPE _type, string _text)
 	{
@@ -579,6 +588,10 @@ public class Net_ST
 		if (IsConnect() == true)
 		{
 			m_socket.Send(_req.m_seq + "\t" + _req.m_text);
+			if ((_type == MSG_TYPE.LOGIN || _type == MSG_TYPE.SOCIAL_LOGIN) && PlayerPrefs.HasKey("OFF_gem"))
+			{
+				Send(null, MSG_TYPE.VALUE_SET, "gem", LOADTEXT("OFF_gem", "0"));	// 오프라인에서 모은 별을 서버에
+			}
 		}
 	}
 
@@ -718,7 +731,15 @@ public class Net_ST
 					if (_msg.NextToken() == "ok")
 					{
 						JSON_INVEN_NOW = LitJson.JsonMapper.ToObject(_msg.NextToken());
+						if (_type != MSG_TYPE.INVEN_NOW)
+						{
+							Call_InvenMoney(null);								// 값을 치른 뒤의 보유 재화
+						}
 					}
+					break;
+				case MSG_TYPE.INVEN_MONEY:
+					INVEN_GEM = int.Parse(_msg.NextToken());				// 서버의 별이 이 기기의 별
+					SAVETEXT("OFF_gem", INVEN_GEM.ToString());
 					break;
 			}
 		}

@@ -101,14 +101,19 @@ public static partial class G
         }
     }
 
-    /// <summary>Tapjoy offer wall: shows nothing and earns nothing.</summary>
+    /// <summary>Tapjoy offer wall: like the rewarded ad, an offer is always completed.</summary>
     public static class TapjoyManager
     {
-        /// <summary>Logs and ends after a frame; no OnSpendTapjoyCurrency follows.</summary>
+        /// <summary>The balance one completed offer earns.</summary>
+        public const int OfferBalance = 20;
+
+        /// <summary>Logs, and after a frame raises OnSpendTapjoyCurrency with the balance earned.</summary>
         public static IEnumerator ProcessShowPlacement(Transform parent)
         {
-            Debug.Log("Tapjoy: placement shown (stand-in, nothing earned)");
+            Debug.Log("Tapjoy: placement shown, offer completed: " + OfferBalance);
             yield return null;
+
+            EventSystem.Raise(new OnSpendTapjoyCurrency { Balance = OfferBalance });
         }
     }
 }

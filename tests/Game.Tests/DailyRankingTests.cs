@@ -93,6 +93,7 @@ namespace Game.Tests
         [Fact]
         public void Last_weeks_rank_reward_is_found_behind_other_mails_claimed_and_kept()
         {
+            Net_ST.I.SAVETEXT("OFF_gem", "90");
             Boot(online: true);
             EnterRanking("me");
             AddPlayer("ann", "300");
@@ -110,12 +111,12 @@ namespace Game.Tests
             Tap<RankingManager>(r => r.GetRewardButtonClicked());
             StepUntil(() => Label("m_my_nick") == "me");
             Assert.Null(Label("m_RankingRewardVal"));
-            Assert.Equal(400, Net_ST.I.INVEN_GEM);
-            Assert.Equal(400, GameServer.Inspect(s => s.Accounts[Uid("me")].GetInt("gem")));
+            Assert.Equal(490, Net_ST.I.INVEN_GEM);
+            Assert.Equal(490, GameServer.Inspect(s => s.Accounts[Uid("me")].GetInt("gem")));
             Assert.Equal(0, GameServer.Inspect(s => s.Accounts[Uid("me")].Mails.Count));
 
             Restart(online: true);
-            Assert.Equal(400, Net_ST.I.INVEN_GEM);
+            Assert.Equal(490, Net_ST.I.INVEN_GEM);
         }
 
         // ---------------------------------------------------------------- ranking game

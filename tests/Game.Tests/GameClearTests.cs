@@ -53,6 +53,10 @@ namespace Game.Tests
             SolveAndWait();
             Assert.Equal("0", Label("m_RewardValueText"));
             Assert.Equal(13, Net_ST.I.INVEN_GEM);
+
+            // Stars earned offline are the server's count after the next online start.
+            Restart(online: true);
+            StepUntil(() => GameServer.Inspect(s => s.JoinOrder.Last().GetInt("gem")) == 13, 5f);
         }
 
         [Fact]

@@ -232,6 +232,7 @@ namespace Game.Tests
             Tap<SceneMain>(m => m.Show_Gacha_Time());
             Assert.Equal("30", Label("m_rewardStarText"));
             Assert.Equal("30", Account(GameServer, a => a.Get("gem")));
+            Assert.Equal(30, Net_ST.I.INVEN_GEM);
             Tap<ScriptPopupReward>(p => p.Close());
 
             Tap<SceneMain>(m => m.Show_Gacha_Per());

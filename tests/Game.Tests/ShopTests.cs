@@ -171,7 +171,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void The_rewarded_video_and_the_offer_wall_add_their_stars_on_the_server()
+        public void The_rewarded_video_and_the_offer_wall_add_their_stars_on_the_server_and_the_device()
         {
             Boot(true);
             Tap<SceneMain>(m => m.Show_Shop());
@@ -179,21 +179,22 @@ namespace Game.Tests
             Assert.Equal("10", Label("m_rewardStarText"));
             Back();
             Assert.Equal(10, ServerGem());
+            Assert.Equal("10", Label("m_Label_Gem"));
             Assert.Contains("\"8#0#1\"", Stored("achiev_info"));
 
             Tap<ScriptPopupShopLite>(s => s.Show_Tapjoy());
-            G.EventSystem.Raise(new OnSpendTapjoyCurrency { Balance = 25 });
-            Run(1f);
-            Assert.Equal("25", Label("m_rewardStarText"));
+            Assert.Equal(G.TapjoyManager.OfferBalance.ToString(), Label("m_rewardStarText"));
             Back();
-            Assert.Equal(35, ServerGem());
+            Assert.Equal(30, ServerGem());
+            Assert.Equal("30", Label("m_Label_Gem"));
+            Assert.Equal("30", Stored("gem"));
 
             // 닫힌 상점은 오퍼월 보상을 더 받지 않는다
             Back();
             Assert.Null(Shop());
             G.EventSystem.Raise(new OnSpendTapjoyCurrency { Balance = 25 });
             Run(1f);
-            Assert.Equal(35, ServerGem());
+            Assert.Equal(30, ServerGem());
         }
 
         [Fact]
@@ -210,6 +211,7 @@ namespace Game.Tests
             Assert.Equal("힌트 상품을\n구매 하시겠습니까?", Label("m_textLabel"));
             Tap<ScriptPopupOk>(p => p.Button_OK());
             Assert.Equal(10, ServerGem());
+            Assert.Equal("10", Label("m_Label_Gem"));
             Assert.Equal("1", Label("Label_개수"));
             Tap<ScriptPopupShopLite>(s => s.ShopDetail(Row("Item_힌트")));
             Tap<ScriptPopupOk>(p => p.Button_OK());
