@@ -54,11 +54,6 @@ public class MSG_paser
 		return m_pos < m_text.Length ? m_text.Substring(m_pos) : string.Empty;
 	}
 
-	public override string ToString()
-	{
-		return m_text;
-	}
-
 	//============================================================
 	// 토큰 변환
 	//============================================================

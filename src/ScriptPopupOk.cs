@@ -21,7 +21,6 @@ public class ScriptPopupOk : MonoBehaviour
     public UILabel m_textLabel;
 
     public GameObject m_sprite_shadow;
-    public GameObject m_BtnOk;
     public GameObject m_BtnCancel;
 
     public string m_Ok_return;

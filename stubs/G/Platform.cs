@@ -1,6 +1,6 @@
 // Stand-in for the sign-in part of the game maker's framework "G" (G.Platform: Google Play Games
-// on Android, Game Center on iOS). Nobody is signed in; achievements and leaderboard calls are
-// recorded and logged.
+// on Android, Game Center on iOS). Nobody is signed in; achievements are recorded and logged,
+// leaderboard calls logged.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,8 +20,6 @@ public static partial class G
     public static class Platform
     {
         static readonly List<string> s_achievements = new List<string>();
-        static readonly List<(string LeaderboardId, int Score)> s_scores = new List<(string LeaderboardId, int Score)>();
-        static readonly List<string> s_leaderboardsShown = new List<string>();
         static readonly IGamePlatform s_game = new RecordingGamePlatform();
 
         /// <summary>The game service of this platform.</summary>
@@ -35,12 +33,6 @@ public static partial class G
 
         /// <summary>Achievement ids set complete, in call order.</summary>
         public static IReadOnlyList<string> AchievementsCompleted { get { return s_achievements; } }
-
-        /// <summary>Leaderboard scores reported, in call order.</summary>
-        public static IReadOnlyList<(string LeaderboardId, int Score)> LeaderboardScores { get { return s_scores; } }
-
-        /// <summary>Leaderboard ids whose UI was asked for, in call order.</summary>
-        public static IReadOnlyList<string> LeaderboardsShown { get { return s_leaderboardsShown; } }
 
         /// <summary>Always false: nobody is signed in.</summary>
         public static bool IsAuth(ServiceType type)
@@ -75,13 +67,11 @@ public static partial class G
 
             public void ReportLeaderboardScore(string leaderboardId, int score)
             {
-                s_scores.Add((leaderboardId, score));
                 Debug.Log("Leaderboard score: " + leaderboardId + " " + score);
             }
 
             public void ShowLeaderboardUi(string leaderboardId)
             {
-                s_leaderboardsShown.Add(leaderboardId);
                 Debug.Log("Leaderboard UI: " + leaderboardId);
             }
         }

@@ -137,11 +137,10 @@ public class UIEventTrigger : MonoBehaviour
     }
 }
 
-/// <summary>Plays the tweens of tweenTarget (its own object when unset) and of that object's
-/// active children, then runs onFinished once all of them have ended.</summary>
+/// <summary>Plays the tweens of its own object and of that object's active children, then runs
+/// onFinished once all of them have ended.</summary>
 public class UIPlayTween : MonoBehaviour
 {
-    public GameObject tweenTarget;
     public int tweenGroup;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
@@ -152,9 +151,8 @@ public class UIPlayTween : MonoBehaviour
     /// at once.</summary>
     public void Play(bool forward)
     {
-        GameObject go = tweenTarget != null ? tweenTarget : gameObject;
         var tweens = new List<UITweener>();
-        Collect(go.transform, tweens);
+        Collect(transform, tweens);
         tweens.RemoveAll(t => t.tweenGroup != tweenGroup);
 
         int play = ++mPlayCount;

@@ -74,24 +74,13 @@ public class UITable : UIWidgetContainer
     }
 }
 
-/// <summary>Places its active children on a grid of fixed cells from its origin.</summary>
+/// <summary>Places its active children on one row of fixed cells from its origin.</summary>
 public class UIGrid : UIWidgetContainer
 {
-    public enum Arrangement
-    {
-        Horizontal,
-        Vertical,
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
 
-    /// <summary>Children per line before the next line starts; 0 keeps them all on one line.</summary>
-    public int maxPerLine;
-
-    /// <summary>Places the active children in sibling order: along x (Horizontal) or downward
-    /// (Vertical), the next line starting one cell further the other way.</summary>
+    /// <summary>Places the active children in sibling order along x, one cell apart, on the
+    /// origin's line.</summary>
     public void Reposition()
     {
         int index = 0;
@@ -99,19 +88,9 @@ public class UIGrid : UIWidgetContainer
         {
             Transform child = transform.GetChild(i);
             if (!child.gameObject.activeSelf) continue;
-            int along = maxPerLine > 0 ? index % maxPerLine : index;
-            int across = maxPerLine > 0 ? index / maxPerLine : 0;
             Vector3 pos = child.localPosition;
-            if (arrangement == Arrangement.Horizontal)
-            {
-                pos.x = along * cellWidth;
-                pos.y = -across * cellHeight;
-            }
-            else
-            {
-                pos.x = across * cellWidth;
-                pos.y = -along * cellHeight;
-            }
+            pos.x = index * cellWidth;
+            pos.y = 0f;
             child.localPosition = pos;
             index++;
         }
@@ -176,13 +155,6 @@ public class UICenterOnChild : MonoBehaviour
     public float nextPageThreshold;
 
     [SerializeField] bool mBlockStartReposition;
-    GameObject mCenteredObject;
-
-    /// <summary>The child centred last.</summary>
-    public GameObject centeredObject
-    {
-        get { return mCenteredObject; }
-    }
 
     /// <summary>True when a UIScrollView is found on this object or a parent (this project's
     /// addition).</summary>
@@ -199,14 +171,13 @@ public class UICenterOnChild : MonoBehaviour
     }
 
     /// <summary>Moves the scroll view's content so the target sits at the view's centre, then
-    /// records it and calls onCenter. Nothing happens without a scroll view.</summary>
+    /// calls onCenter with it. Nothing happens without a scroll view.</summary>
     public void CenterOn(Transform target)
     {
         UIScrollView scrollView = FindScrollView();
         if (target == null || scrollView == null) return;
         scrollView.MoveBy(scrollView.ViewCenter() - target.position);
-        mCenteredObject = target.gameObject;
-        if (onCenter != null) onCenter(mCenteredObject);
+        if (onCenter != null) onCenter(target.gameObject);
     }
 
     void Start()

@@ -1,7 +1,7 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI library): the tweens. An enabled tween moves its
-// factor by Time.deltaTime / duration each frame, after its delay, and applies the value between
+// factor by Time.deltaTime / duration each frame and applies the value between
 // from and to (linearly) to its object: alpha, colour, width, rotation, scale or position. A Once
-// tween disables itself at the end and runs onFinished; Loop starts over, PingPong turns back.
+// tween disables itself at the end and runs onFinished; PingPong turns back.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,21 +12,17 @@ public abstract class UITweener : MonoBehaviour
     public enum Style
     {
         Once,
-        Loop,
         PingPong,
     }
 
     public Style style = Style.Once;
     public float duration = 1f;
-    public float delay;
     /// <summary>A UIPlayTween plays only the tweens of its own group.</summary>
     public int tweenGroup;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     [SerializeField] float mFactor;
     float mDirection = 1f;
-    bool mStarted;
-    float mDelayLeft;
 
     /// <summary>Called once when the tween next ends (set by UIPlayTween).</summary>
     internal Action m_onEnd;
@@ -46,11 +42,7 @@ public abstract class UITweener : MonoBehaviour
     public void Play(bool forward)
     {
         mDirection = forward ? 1f : -1f;
-        if (!enabled)
-        {
-            mStarted = false;
-            enabled = true;
-        }
+        enabled = true;
     }
 
     public void PlayForward()
@@ -58,16 +50,9 @@ public abstract class UITweener : MonoBehaviour
         Play(true);
     }
 
-    public void PlayReverse()
-    {
-        Play(false);
-    }
-
-    /// <summary>Goes back to the start of the current direction, applies it and waits the delay
-    /// again.</summary>
+    /// <summary>Goes back to the start of the current direction and applies it.</summary>
     public void ResetToBeginning()
     {
-        mStarted = false;
         mFactor = mDirection < 0f ? 1f : 0f;
         Apply(mFactor);
     }
@@ -78,28 +63,12 @@ public abstract class UITweener : MonoBehaviour
     void Update()
     {
         float dt = Time.deltaTime;
-        if (!mStarted)
-        {
-            mStarted = true;
-            mDelayLeft = delay;
-        }
-        if (mDelayLeft > 0f)
-        {
-            mDelayLeft -= dt;
-            if (mDelayLeft > 0f) return;
-            dt = -mDelayLeft;
-            mDelayLeft = 0f;
-        }
-
         mFactor += (duration > 0f ? dt / duration : 1f) * mDirection;
         bool finished = false;
         switch (style)
         {
             case Style.Once:
                 finished = mDirection > 0f ? mFactor >= 1f - 1e-5f : mFactor <= 1e-5f;
-                break;
-            case Style.Loop:
-                mFactor -= (float)Math.Floor(mFactor);
                 break;
             case Style.PingPong:
                 if (mFactor > 1f)

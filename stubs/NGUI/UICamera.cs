@@ -1,6 +1,6 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI library): UICamera, which turns touches into
 // messages to the object under the finger. The game only reads and writes currentTouch. Press,
-// Drag, Release and Click are not NGUI members: they are the host's entry (the example and the
+// Drag and Release are not NGUI members: they are the host's entry (the example and the
 // tests) for delivering a touch the way NGUI's UICamera would.
 using System;
 using UnityEngine;
@@ -74,15 +74,6 @@ public class UICamera : MonoBehaviour
         touch.current = under;
         touch.pressed = null;
         touch.dragged = null;
-    }
-
-    /// <summary>Host: a tap on the object, without looking at what is under the finger.</summary>
-    public static void Click(GameObject target)
-    {
-        if (target == null) return;
-        MouseOrTouch touch = Touch;
-        touch.current = target;
-        target.SendMessage("OnClick");
     }
 
     /// <summary>The front-most collider's object at a screen point, or null.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for NGUI (Tasharen Entertainment's UI library): the drawable rectangles. Nothing is
-// drawn here; a widget keeps its colour, size and depth, a sprite its sprite name and atlas, a
+// drawn here; a widget keeps its colour and size, a sprite its sprite name and atlas, a
 // texture its texture and UV rectangle, a label its text and font size (sized to its text as a
 // freely resizing label), a panel its depth and alpha. NGUIMath measures the widgets under a
 // transform.
@@ -41,7 +41,6 @@ public class UIWidget : UIRect
     [SerializeField] protected Color mColor = Color.white;
     [SerializeField] protected int mWidth = 100;
     [SerializeField] protected int mHeight = 100;
-    [SerializeField] protected int mDepth;
 
     /// <summary>Tint colour; its alpha is the widget's alpha.</summary>
     public Color color
@@ -72,13 +71,6 @@ public class UIWidget : UIRect
     public Vector2 localSize
     {
         get { return new Vector2(mWidth, mHeight); }
-    }
-
-    /// <summary>Drawing order among the widgets of a panel.</summary>
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
     }
 
     /// <summary>Snaps the widget to whole pixels.</summary>

@@ -47,16 +47,6 @@ namespace SimpleJSON
             set { AsDouble = value; }
         }
 
-        public virtual bool AsBool
-        {
-            get
-            {
-                bool v;
-                return bool.TryParse(Value, out v) ? v : !string.IsNullOrEmpty(Value);
-            }
-            set { Value = value ? "true" : "false"; }
-        }
-
         internal abstract JToken ToToken();
 
         public override string ToString() { return ToToken().ToString(Formatting.None); }
@@ -272,8 +262,6 @@ namespace SimpleJSON
         public override int AsInt { get { return 0; } set { Set(new JSONNumber(value)); } }
 
         public override float AsFloat { get { return 0f; } set { Set(new JSONNumber(value)); } }
-
-        public override bool AsBool { get { return false; } set { Set(new JSONBool(value)); } }
 
         internal override JToken ToToken() { return JValue.CreateNull(); }
     }

@@ -25,10 +25,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-
-        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public void SendMessage(string methodName, object value = null) { m_gameObject.SendMessage(methodName, value); }

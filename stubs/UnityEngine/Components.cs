@@ -204,8 +204,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
         public string text { get { return new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); } }
-
-        public byte[] bytes { get { return m_bytes; } }
     }
 
     /// <summary>Reads file:// paths at once; other addresses answer with an error.</summary>

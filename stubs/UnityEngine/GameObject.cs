@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool activate)

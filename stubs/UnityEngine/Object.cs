@@ -33,8 +33,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
         public override bool Equals(object other)
         {
             if (other == null) return IsNull(this);

@@ -10,13 +10,13 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
-    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, Unknown = 42 }
+    public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, Korean = 23 }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 

@@ -206,10 +206,10 @@ namespace Game.Tests
             return null;
         }
 
-        /// <summary>A touch on a daily card's button.</summary>
+        /// <summary>A tap on a daily card's button, as the host's tap calls its OnClick.</summary>
         static void TapCard(int slot)
         {
-            UICamera.Click(UnityEngine.Object.FindObjectsOfType<DailyQuestItem>()[slot].transform.Find("m_ButtonObj").gameObject);
+            UnityEngine.Object.FindObjectsOfType<DailyQuestItem>()[slot].transform.Find("m_ButtonObj").SendMessage("OnClick");
             Run(1f);
         }
 
