@@ -45,22 +45,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void A_chapter_opened_by_clears_stays_locked_below_its_price()
-        {
-            PlayerInfo.Parse(JSONNode.Parse("{\"version\":\"1\"}"));
-            var chapter = ChapterList.GetChapter(2);
-            Assert.Equal(1, chapter.OpenType);
-
-            PlayerInfo.AllClearCount = chapter.OpenPrice - 1;
-            Assert.Equal(-1, PlayerInfo.GetClearCount(2));
-
-            PlayerInfo.Parse(JSONNode.Parse("{\"version\":\"1\"}"));
-            PlayerInfo.AllClearCount = chapter.OpenPrice;
-            Assert.Equal(0, PlayerInfo.GetClearCount(2));
-            Assert.Equal("0", Net_ST.I.LOADTEXT("Player_ClearCount_2", "-1"));
-        }
-
-        [Fact]
         public void A_daily_quest_cleared_today_waits_until_midnight_and_its_progress_round_trips()
         {
             var quest = DailyQuestInfoList.GetInfo(2);

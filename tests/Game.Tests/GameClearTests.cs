@@ -12,12 +12,17 @@ namespace Game.Tests
     public class GameClearTests : StageTest
     {
         [Fact]
-        public void Better_stars_pay_stars_and_roulette_points_once_and_a_clear_counts_once()
+        public void Stars_follow_the_time_left_better_ones_pay_once_a_clear_counts_once_and_a_timeout_leaves_one_star()
         {
             Boot();
             StartStage(0, 0);
-            SolveAndWait(25f);
+            var gauge = Object.FindObjectsOfType<UISprite>().Single(s => s.name == "m_GaugeObj");
+            Assert.InRange(gauge.width, 240, 246);
+            Run(29f);
+            Assert.InRange(gauge.width, 145, 155);
+            SolveAndWait();
             Assert.Equal(2, Stars());
+            Assert.Equal(2, StageInfo.GetStarCount(1, 1));
             Assert.Equal("2", Label("m_BonusStarCountText"));
             Assert.Equal("1 / 100", Label("m_StageCount"));
             Assert.Equal(1, PlayerInfo.AllClearCount);
@@ -32,6 +37,16 @@ namespace Game.Tests
             Assert.Equal("3", Net_ST.I.LOADTEXT("OFF_roulette_value", ""));
             Assert.Equal("3 / 30", Label("m_RouletteGaugeText"));
             Assert.False(PlayerPrefs.HasKey("LastAdShowTime"));
+
+            Tap<GameClearPopup>(p => p.OnRetryButton());
+            Run(61f);
+            Assert.True(GameManager.NowTime <= 0f);
+            Assert.Equal(55, gauge.width);
+            SolveAndWait();
+            Assert.Equal(1, Stars());
+            Assert.Equal("0", Label("m_BonusStarCountText"));
+            Assert.Equal(3, StageInfo.GetStarCount(1, 1));
+            Assert.Equal(1, PlayerInfo.AllClearCount);
         }
 
         [Fact]

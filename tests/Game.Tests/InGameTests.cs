@@ -230,62 +230,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Stars_follow_the_time_left_and_a_timeout_leaves_one_star()
-        {
-            Boot();
-            StartStage(0, 0);
-            var gauge = Object.FindObjectsOfType<UISprite>().Single(s => s.name == "m_GaugeObj");
-            Assert.InRange(gauge.width, 240, 246);
-            Run(29f);
-            Assert.InRange(gauge.width, 145, 155);
-
-            SolveAndWait();
-            Assert.Equal(2, Stars());
-            Assert.Equal(2, StageInfo.GetStarCount(1, 1));
-
-            Tap<GameClearPopup>(p => p.OnRetryButton());
-            Run(61f);
-            Assert.True(GameManager.NowTime <= 0f);
-            Assert.Equal(55, gauge.width);
-            SolveAndWait();
-            Assert.Equal(1, Stars());
-            Assert.Equal("0", Label("m_BonusStarCountText"));
-            Assert.Equal(2, StageInfo.GetStarCount(1, 1));
-        }
-
-        [Fact]
-        public void Back_pauses_the_stage_until_the_popup_closes_and_its_ok_goes_to_the_main_menu()
-        {
-            Boot();
-            StartStage(0, 0);
-
-            Back();
-            Assert.Equal("Pause", Label("m_titleLabel"));
-            float time = GameManager.NowTime;
-            Run(5f);
-            Assert.Equal(time, GameManager.NowTime);
-            Back();
-            Assert.Null(The<ScriptPopupExit>());
-            Run(1f);
-            Assert.True(GameManager.NowTime < time);
-
-            Tap<GameManager>(g => g.OpenSetupPopup());
-            var setting = Object.FindObjectsOfType<UIPanel>().Last(p => p.name == "PopupSetting(Clone)");
-            time = GameManager.NowTime;
-            Run(2f);
-            Assert.Equal(time, GameManager.NowTime);
-            Object.Destroy(setting.gameObject);
-            Run(1f);
-            Assert.True(GameManager.NowTime < time);
-
-            Engine.Pause(true);
-            Engine.Pause(false);
-            Run(1f);
-            Tap<ScriptPopupExit>(p => p.Button_OK());
-            Assert.Equal(SceneController.SceneList.MainMenu, SceneController.GetInstance().CurrentScene);
-        }
-
-        [Fact]
         public void The_last_piece_clears_the_board_and_gift_and_fake_stages_give_a_bonus_hint()
         {
             Saved(24);

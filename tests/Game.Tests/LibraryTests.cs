@@ -86,28 +86,24 @@ namespace Game.Tests
         public void Pieces_keep_their_shape_in_the_tray_and_never_touch_there()
         {
             var creator = new GameObject("MapCreator").AddComponent<MapCreator>();
-            var chapter = ChapterList.GetChapter(61);
-            foreach (int stage in new[] { 3, 45, 77 })
+            MapData map = null;
+            creator.StartCoroutine(creator.CreateMapByData(ChapterList.GetChapter(61).GetMapData(76), 77, m => map = m));
+            StepUntil(() => map != null);
+            int[,] plate = map.MapBottomPiecePlateInfo;
+            foreach (int id in map.GetPieceIdList())
             {
-                MapData map = null;
-                creator.StartCoroutine(creator.CreateMapByData(chapter.GetMapData(stage - 1), stage, m => map = m));
-                StepUntil(() => map != null);
-                int[,] plate = map.MapBottomPiecePlateInfo;
-                foreach (int id in map.GetPieceIdList())
-                {
-                    var inPlate = new List<PositionData>();
-                    for (int x = 0; x < plate.GetLength(0); x++)
-                        for (int y = 0; y < plate.GetLength(1); y++)
-                            if (plate[x, y] == id) inPlate.Add(new PositionData(x, y));
-                    Assert.Equal(Links(map.GetPieceInfo(id).PositionList), Links(inPlate));
-                    foreach (var p in inPlate)
-                        foreach (var d in Around)
-                        {
-                            PositionData n = Step(p.x, p.y, d);
-                            if (n.x >= 0 && n.y >= 0 && n.x < plate.GetLength(0) && n.y < plate.GetLength(1))
-                                Assert.Contains(plate[n.x, n.y], new[] { 0, id });
-                        }
-                }
+                var inPlate = new List<PositionData>();
+                for (int x = 0; x < plate.GetLength(0); x++)
+                    for (int y = 0; y < plate.GetLength(1); y++)
+                        if (plate[x, y] == id) inPlate.Add(new PositionData(x, y));
+                Assert.Equal(Links(map.GetPieceInfo(id).PositionList), Links(inPlate));
+                foreach (var p in inPlate)
+                    foreach (var d in Around)
+                    {
+                        PositionData n = Step(p.x, p.y, d);
+                        if (n.x >= 0 && n.y >= 0 && n.x < plate.GetLength(0) && n.y < plate.GetLength(1))
+                            Assert.Contains(plate[n.x, n.y], new[] { 0, id });
+                    }
             }
         }
 

@@ -6,7 +6,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The main menu's jobs (JOBS.md section A), from the start.</summary>
     public class MainMenuTests : GameTest
     {
         static string[] Popups()
@@ -124,17 +123,6 @@ namespace Game.Tests
             Restart();
             Assert.Equal(105, Net_ST.I.INVEN_GEM);
             Assert.Equal("100 Stars", Label("m_textLabel"));
-        }
-
-        [Fact]
-        public void J6_music_plays_and_the_background_cycles()
-        {
-            Boot();
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
-            var backgrounds = The<SceneMain>().GetComponentsInChildren<UISprite>().Where(s => s.name.StartsWith("m_BackgroundList")).ToList();
-            int shown = backgrounds.FindIndex(b => b.alpha > 0.5f);
-            Run(5f);
-            Assert.NotEqual(shown, backgrounds.FindIndex(b => b.alpha > 0.5f));
         }
 
         [Fact]

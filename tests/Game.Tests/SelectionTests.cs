@@ -4,7 +4,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Chapter and stage selection (JOBS.md section B), from the start.</summary>
     public class SelectionTests : GameTest
     {
         static ChapterButton Chapter(int id)

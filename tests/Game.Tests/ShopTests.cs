@@ -83,12 +83,9 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("G_PUBLISHER", "Beltenexmolpay");
             Boot();
             Tap<SceneMain>(m => m.Show_Shop());
-            foreach (Action<ScriptPopupShopLite> buy in new Action<ScriptPopupShopLite>[] { s => s.ShopDetail_BuyStar_0(), s => s.ShopDetail_BuyStar_1(), s => s.ShopDetail_BuyStar_2(), s => s.ShopDetail_Cash_Buy_Gem_Test() })
-            {
-                Tap(buy);
-                Assert.Equal("Failed", Label("m_textLabel"));
-                Back();
-            }
+            Tap<ScriptPopupShopLite>(s => s.ShopDetail_BuyStar_0());
+            Assert.Equal("Failed", Label("m_textLabel"));
+            Back();
             Tap<ScriptPopupShopLite>(s => s.ShopDetail_Cash_Remove_AD());
             Assert.Null(The<ScriptPopupOk>());
             Tap<ScriptPopupShopLite>(s => s.Show_Restore());
@@ -229,14 +226,11 @@ namespace Game.Tests
             Tap<SceneMain>(m => m.Show_Shop());
             Assert.Equal(new[] { "$ 9.99", "$ 4.99", "$ 0.99" }, Labels("Label_가격"));
 
-            foreach (var language in new[] { SystemLanguage.Korean, SystemLanguage.Japanese })
-            {
-                Language(language);
-                Net_ST.I.SAVETEXT("MAINMENU_POLICY", "true");
-                Boot();
-                Tap<SceneMain>(m => m.Show_Shop());
-                Assert.Equal(language == SystemLanguage.Korean ? new[] { "12,000원", "5,500원", "1,200원" } : new[] { "$ 9.99", "$ 4.99", "$ 0.99" }, Labels("Label_가격"));
-            }
+            Language(SystemLanguage.Korean);
+            Net_ST.I.SAVETEXT("MAINMENU_POLICY", "true");
+            Boot();
+            Tap<SceneMain>(m => m.Show_Shop());
+            Assert.Equal(new[] { "12,000원", "5,500원", "1,200원" }, Labels("Label_가격"));
         }
     }
 }

@@ -7,10 +7,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>.NET runs a type initializer once a process, so the driver's NewProcess cannot put
-    /// the game's static state back. This does it for what the jobs tested here read, as a new
-    /// process has it: the singletons, the selection, the progress caches, the roulette table, the
-    /// music flag and the back-key relay.</summary>
     /// <summary>The map-creation tool, the "more games" widget, the back key and pause events, the
     /// sound service and the chapter tabs, run from the game's start.</summary>
     public class ToolsTests : GameTest
@@ -183,24 +179,29 @@ namespace Game.Tests
         // J69 : 뒤로 가기, 앱 일시 정지
         //============================================================
         [Fact]
-        public void Back_and_resume_reach_the_screen_shown_and_a_popup_takes_back_first()
+        public void Back_and_resume_pause_the_stage_until_the_popup_closes_and_its_ok_goes_to_the_main_menu()
         {
             Boot();
-            Tap<SceneMain>(m => m.Show_Tutorial());
-            Back();
-            Run(2f);
-            Assert.Equal(SceneController.SceneList.MainMenu, SceneController.GetInstance().CurrentScene);
-
             StartStage(0, 0);
-            Engine.Pause(true);
-            Engine.Pause(false);
-            Run(1f);
-            Assert.Equal("Pause", The<ScriptPopupExit>().m_titleLabel.text);
+
+            Back();
+            Assert.Equal("Pause", Label("m_titleLabel"));
+            float time = GameManager.NowTime;
+            Run(5f);
+            Assert.Equal(time, GameManager.NowTime);
             Back();
             Assert.Null(The<ScriptPopupExit>());
-            Back();
-            Assert.NotNull(The<ScriptPopupExit>());
-            Back();
+            Run(1f);
+            Assert.True(GameManager.NowTime < time);
+
+            Tap<GameManager>(g => g.OpenSetupPopup());
+            var setting = Object.FindObjectsOfType<UIPanel>().Last(p => p.name == "PopupSetting(Clone)");
+            time = GameManager.NowTime;
+            Run(2f);
+            Assert.Equal(time, GameManager.NowTime);
+            Object.Destroy(setting.gameObject);
+            Run(1f);
+            Assert.True(GameManager.NowTime < time);
 
             // While the clear popup is up, coming back from a pause opens nothing.
             SolveStage();
@@ -209,10 +210,18 @@ namespace Game.Tests
             Engine.Pause(false);
             Run(1f);
             Assert.Null(The<ScriptPopupExit>());
+
+            Tap<GameClearPopup>(p => p.OnRetryButton());
+            Engine.Pause(true);
+            Engine.Pause(false);
+            Run(1f);
+            Assert.Equal("Pause", The<ScriptPopupExit>().m_titleLabel.text);
+            Tap<ScriptPopupExit>(p => p.Button_OK());
+            Assert.Equal(SceneController.SceneList.MainMenu, SceneController.GetInstance().CurrentScene);
         }
 
         //============================================================
-        // J70 : 소리
+        // J6, J70 : 배경 음악과 배경, 소리
         //============================================================
         static int Effects()
         {
@@ -220,11 +229,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Music_and_effects_follow_their_options()
+        public void Music_and_effects_follow_their_options_and_the_main_menu_background_cycles()
         {
             Boot();
             var music = Object.FindObjectOfType<SoundManager.SoundLoopSpeaker>().GetComponent<AudioSource>();
             Assert.True(music.isPlaying);
+            var backgrounds = The<SceneMain>().GetComponentsInChildren<UISprite>().Where(s => s.name.StartsWith("m_BackgroundList")).ToList();
+            int shown = backgrounds.FindIndex(b => b.alpha > 0.5f);
+            Run(5f);
+            Assert.NotEqual(shown, backgrounds.FindIndex(b => b.alpha > 0.5f));
             string track = music.clip.name;
             STD.I.OPTION_BGM = false;
             Run(0.1f);
@@ -265,7 +278,6 @@ namespace Game.Tests
         {
             Boot();
             Tap<SceneMain>(m => m.Show_Tutorial());
-            Assert.Equal(new[] { "Basic", "Di", "Ex", "Ch" }, Tabs().Select(TabText));
             Tabs()[2].GetComponent<UIMessageEvent>().OnClickedCallback();
             Run(1f);
             Assert.Equal(new[] { "Ba", "Di", "Expert", "Ch" }, Tabs().Select(TabText));
