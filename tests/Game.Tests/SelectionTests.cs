@@ -14,7 +14,7 @@ namespace Game.Tests
 
         static string Text(Component owner, string child)
         {
-            return owner.transform.Find(child).GetComponent<UILabel>().text;
+            return owner.GetComponentsInChildren<UILabel>(true).Single(l => l.name == child).text;
         }
 
         static bool Shown(Component owner, string child)
