@@ -172,7 +172,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         ScriptPopupEyeCatch popeyeCatch = null;
         if (showEyecatch)
         {
-            popeyeCatch = IXVIRO.I.PopupEyecatch(m_PopupParent.transform, true).GetComponent<ScriptPopupEyeCatch>();
+            popeyeCatch = IXVIRO.I.PopupEyecatch(m_PopupParent.transform, false).GetComponent<ScriptPopupEyeCatch>();
             popeyeCatch.SetPause(true);
         }
 

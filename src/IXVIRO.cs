@@ -683,9 +683,9 @@ public class IXVIRO
     {
         Debug.Log("[Load_Texture - 인터넷 경로] : " + _textureUrl);
 
-        // The cache file is named after the URL's string hash code, so any URLs that share a hash
-        // also share the same cached file.
-        string _findPath = System.IO.Path.Combine(PathHelper.persistentDataPath, "Banner/" + _textureUrl.GetHashCode());
+        // The cache file is named after the URL's fixed hash (the same on every run), so any URLs
+        // that share a hash also share the same cached file.
+        string _findPath = System.IO.Path.Combine(PathHelper.persistentDataPath, "Banner/" + Net_ST.I.GetHash(_textureUrl));
         Texture2DResult _textureResult = new Texture2DResult();
 
         Debug.Log("[Load_Texture - 저장 경로] : " + _findPath);

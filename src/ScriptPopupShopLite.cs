@@ -671,6 +671,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 	public void Closed() {
 		if (m_sprite_shadow.GetComponent<UISprite>().alpha < 0.1f) {
 			G.EventSystem.UnregisterListenerAll(this);
+			GlobalInputManager.AppPauseCheck = true;
 
 			m_UI_SATATE = UI_STATE.CLOSED;
 			Destroy(this.gameObject);

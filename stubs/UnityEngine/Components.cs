@@ -294,9 +294,13 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { m_calls.Clear(); }
 
+        /// <summary>Calls the listeners; as in Unity, one whose target is a destroyed object is skipped.</summary>
         public void Invoke()
         {
-            foreach (var call in m_calls.ToArray()) call();
+            foreach (var call in m_calls.ToArray())
+            {
+                if (!(call.Target is Object target) || target != null) call();
+            }
         }
     }
 }

@@ -172,30 +172,34 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_J24_options_and_the_popups_without_scripts_open()
+        public void J22_J24_options_and_the_popups_without_scripts_close_and_the_menu_opens_the_next()
         {
             Boot();
             foreach (var open in new Action<SceneMain>[] { m => m.Show_Option(), m => m.Show_Mail(), m => m.Show_Inven(), m => m.Show_Coupon() })
             {
                 Tap(open);
                 Assert.Single(Popups());
-                Restart();
+                Back();
+                Assert.Empty(Popups());
             }
             Tap<SceneMain>(m => m.Show_LeaveAccount());
             Tap<ScriptPopupOk>(p => p.Button_OK());
             Assert.Equal(new[] { "PopupLeaveAccount" }, Popups());
+            Tap<ScriptPopupOk>(p => p.Button_OK());
+            Assert.Empty(Popups());
         }
 
         [Fact]
-        public void J25_notifications_on_schedule_the_weekly_reminders_and_off_cancels_them()
+        public void J25_the_notifications_toggle_cancels_the_weekly_reminders_and_schedules_them_again()
         {
             Boot();
-            STD.I.OPTION_NOTI = true;
-            Assert.Equal(8, NotificationManager.Scheduled.Count);
-            Assert.All(NotificationManager.Scheduled, n => Assert.InRange(n.Seconds, 0, 28 * 24 * 3600));
-            STD.I.OPTION_NOTI = false;
+            Tap<SceneMain>(m => m.Show_Option());
+            Tap<ScriptPopupOption>(p => p.Toggle_NOTI());
             Assert.Empty(NotificationManager.Scheduled);
             Assert.Equal("false", Net_ST.I.LOADTEXT("OPTION_NOTI", "true"));
+            Tap<ScriptPopupOption>(p => p.Toggle_NOTI());
+            Assert.Equal(8, NotificationManager.Scheduled.Count);
+            Assert.All(NotificationManager.Scheduled, n => Assert.InRange(n.Seconds, 0, 28 * 24 * 3600));
         }
 
         [Fact]

@@ -195,12 +195,12 @@ namespace Game.Tests
             Assert.True(GameManager.NowTime < time);
 
             Tap<GameManager>(g => g.OpenSetupPopup());
-            var setting = Object.FindObjectsOfType<UIPanel>().Last(p => p.name == "PopupSetting(Clone)");
             time = GameManager.NowTime;
             Run(2f);
             Assert.Equal(time, GameManager.NowTime);
-            Object.Destroy(setting.gameObject);
-            Run(1f);
+            Back();
+            Assert.Null(The<ScriptPopupOption>());
+            Assert.Null(The<ScriptPopupExit>());
             Assert.True(GameManager.NowTime < time);
 
             // While the clear popup is up, coming back from a pause opens nothing.
@@ -218,6 +218,18 @@ namespace Game.Tests
             Assert.Equal("Pause", The<ScriptPopupExit>().m_titleLabel.text);
             Tap<ScriptPopupExit>(p => p.Button_OK());
             Assert.Equal(SceneController.SceneList.MainMenu, SceneController.GetInstance().CurrentScene);
+
+            // In the map tool, the managers of the scene gone hear neither back nor resume.
+            var errors = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            Tap<SceneMain>(m => m.Show_Test());
+            Back();
+            Engine.Pause(true);
+            Engine.Pause(false);
+            Run(1f);
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
         }
 
         //============================================================
@@ -238,14 +250,15 @@ namespace Game.Tests
             int shown = backgrounds.FindIndex(b => b.alpha > 0.5f);
             Run(5f);
             Assert.NotEqual(shown, backgrounds.FindIndex(b => b.alpha > 0.5f));
+            Tap<SceneMain>(m => m.Show_Option());
             string track = music.clip.name;
-            STD.I.OPTION_BGM = false;
-            Run(0.1f);
+            Tap<ScriptPopupOption>(p => p.Toggle_BGM());
             Assert.False(music.isPlaying);
-            STD.I.OPTION_BGM = true;
+            The<ScriptPopupOption>().Toggle_BGM();
             Run(0.1f);
             Assert.True(music.isPlaying);
             Assert.NotEqual(track, music.clip.name);
+            Back();
 
             StartStage(0, 0);
             DragPiece(GameInfo.CurrentMapData.GetPieceIdList()[0]);
@@ -253,10 +266,10 @@ namespace Game.Tests
             Run(1f);
             Assert.Equal(0, Effects());
 
-            STD.I.OPTION_FX = false;
-            Restart();
-            StartStage(0, 0);
-            DragPiece(GameInfo.CurrentMapData.GetPieceIdList()[0]);
+            Tap<GameManager>(g => g.OpenSetupPopup());
+            Tap<ScriptPopupOption>(p => p.Toggle_FX());
+            Back();
+            DragPiece(GameInfo.CurrentMapData.GetPieceIdList()[1]);
             Assert.Equal(0, Effects());
         }
 
