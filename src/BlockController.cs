@@ -290,9 +290,9 @@ public class BlockController : MonoBehaviour
             yield return null;
         }
 
-        // Only the position is snapped at the end. The scale stays at the last lerp step, short of
-        // 0.35.
+        // Position and scale are snapped to their targets at the end.
         transform.localPosition = m_zeroPosition;
+        transform.localScale = targetScale;
 
         m_MoveToOrignalPosCoroutine = null;
 

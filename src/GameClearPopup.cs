@@ -545,6 +545,8 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
                 Debug.LogError("네트워크 에러 GetRank : " + _result.m_netType
                     + "[" + _result.m_msg_sand + "]");
 
+                // Nothing was sent yet, so this run's score is banked as an offline clear's is.
+                PlayerInfo.OfflineRankScore += finalCalcScore;
                 goto NetError;
             }
 

@@ -97,6 +97,8 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
 
     bool checkUseHinting = false;
 
+    Application.LogCallback m_logCallback = null;
+
     public static float NowTime { get { return m_nowTime; } }
 
     public static GameManager GetInstance
@@ -114,8 +116,9 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         m_GameManager = this;
 
         // Exceptions raised while a map is loading close the loading screen, send the message to
-        // the server and quit the game after an OK popup.
-        Application.logMessageReceived += (condition, trace, type) =>
+        // the server and quit the game after an OK popup. The handler is removed when this manager
+        // is destroyed.
+        Application.logMessageReceived += m_logCallback = (condition, trace, type) =>
         {
             if (m_isMapLoading == true && type == LogType.Exception)
             {
@@ -133,6 +136,11 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
                 }));
             }
         };
+    }
+
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= m_logCallback;
     }
 
     public void SceneInit()

@@ -20,9 +20,8 @@ public class IconChanger : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        // A serialized string is normally empty rather than null, so this fallback may not run and
-        // the name stays as serialized.
-        if (m_SpriteName == null)
+        // A name left blank in the inspector is an empty string and takes the sprite's name too.
+        if (string.IsNullOrEmpty(m_SpriteName))
         {
             m_SpriteName = m_UISprite.spriteName;
         }

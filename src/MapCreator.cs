@@ -110,13 +110,17 @@ public class MapCreator : MonoBehaviour {
                     mapData.SetAt(0, tStartIdx + i, -1, GlobalDefine.Direction.This);
                 }
 
+                bool createCheck = false;
                 while(lastBlocksCount > 0) {
+                    int lastCount = lastBlocksCount;
                     for(int x = 0; x < mapData.MapWidth; x++) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
                             if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
                                 // Beyond the first column each normal cell only grows on about
-                                // half the passes, which keeps the spread uneven.
-                                if(x > 0 && UnityEngine.Random.Range(0,2) == 0) {
+                                // half the passes, which keeps the spread uneven; after a pass
+                                // that placed nothing every cell gets a chance, and a second such
+                                // pass ends the loop with the count unmet.
+                                if(x > 0 && createCheck == false && UnityEngine.Random.Range(0,2) == 0) {
                                     continue;
                                 }
                                 // The six-entry arrays are weighted picks. In the upper half
@@ -142,6 +146,11 @@ public class MapCreator : MonoBehaviour {
                         }
                     }
 
+                    if(createCheck == true && lastCount == lastBlocksCount) { // 더 이상 생성 불가 , 무한루프 방지
+                        lastBlocksCount = 0;
+                    }
+                    createCheck = (lastCount == lastBlocksCount);
+
                     // Yields one frame after every 16 passes so a large map is spread over several
                     // frames.
                     if(loopWait < 15) {
@@ -159,13 +168,15 @@ public class MapCreator : MonoBehaviour {
                     mapData.SetAt(mapData.MapWidth - 1, tStartIdx + i, -1, GlobalDefine.Direction.This);
                 }
 
+                bool createCheck = false;
                 while(lastBlocksCount > 0) {
+                    int lastCount = lastBlocksCount;
                     for(int x = mapData.MapWidth - 1; x >= 0; x--) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
                             if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
                                 // Mirror of LeftStart: growth starts at the last column and moves
                                 // left, and only that column always grows.
-                                if(x < mapData.MapWidth - 1 && UnityEngine.Random.Range(0,2) == 0) {
+                                if(x < mapData.MapWidth - 1 && createCheck == false && UnityEngine.Random.Range(0,2) == 0) {
                                     continue;
                                 }
 
@@ -188,6 +199,11 @@ public class MapCreator : MonoBehaviour {
                             }
                         }
                     }
+
+                    if(createCheck == true && lastCount == lastBlocksCount) { // 더 이상 생성 불가 , 무한루프 방지
+                        lastBlocksCount = 0;
+                    }
+                    createCheck = (lastCount == lastBlocksCount);
 
                     if(loopWait < 15) {
                         loopWait++;

@@ -22,6 +22,7 @@ public class MapData
     public MapData()
     {
         MapCenterSize = 0;
+        FakePieceId = -1;
         MapCreateType = MapCreator.MapCreateType_Base.Max;
     }
 

@@ -167,7 +167,7 @@ public static class PlayerInfo
         int allClearCount = 0;
 
         // A payload without "version" uses a positional layout. Entry i-1 belongs to chapter id i,
-        // and the values sit under "ClearCount".
+        // and the values sit under "ClearCount"; a chapter past its entries stays locked (-1).
         if (node["version"] == null)
         {
             int chapterCount = ChapterList.GetChapterCount();
@@ -186,7 +186,7 @@ public static class PlayerInfo
             //0번째는 튜토리얼 스테이지.
             for (int i = 1; i < chapterCount + 1; ++i)
             {
-                int count = node["ChapterInfo"][i - 1]["ClearCount"].AsInt;
+                int count = i - 1 < node["ChapterInfo"].Count ? node["ChapterInfo"][i - 1]["ClearCount"].AsInt : -1;
                 PlayerInfo.SetClearCount(i, count);
 
                 if (count >= 0)

@@ -301,6 +301,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                             Debug.LogError("네트워크 에러 pvAdd : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                             breakCount++;
                             if (breakCount > 10) {
+                                tempLoadingObj.SetActive(false);
                                 yield break;
                             }
                         }
@@ -325,6 +326,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                         Debug.LogError("네트워크 에러 mGet : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                         breakCount++;
                         if (breakCount > 10) {
+                            tempLoadingObj.SetActive(false);
                             yield break;
                         }
                     }
@@ -344,6 +346,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
                         Debug.LogError("네트워크 에러 mGet : " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                         breakCount++;
                         if (breakCount > 10) {
+                            tempLoadingObj.SetActive(false);
                             yield break;
                         }
                     }

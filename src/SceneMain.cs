@@ -84,6 +84,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 	private int m_rank = -1;
 
 	private Coroutine m_setClearCountCoroutine = null;
+	private Coroutine m_dailyQuestCounterCoroutine = null;
 	#endregion
 
 	#region Init
@@ -394,7 +395,8 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 														SetClearCount(PlayerInfo.AllClearCount);
 
 														// 일일퀘스트 카운터
-														StartCoroutine(DailyQuestCounterSet());
+														if (m_dailyQuestCounterCoroutine != null)	StopCoroutine(m_dailyQuestCounterCoroutine);
+														m_dailyQuestCounterCoroutine = StartCoroutine(DailyQuestCounterSet());
 
 														// 일주일마다 별주기 계산
 														StartCoroutine(WeekAttendCheck());
@@ -1032,7 +1034,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		
 		Dictionary<string, string> _data = new Dictionary<string, string>();
 		_data.Add("nick", STD.I.m_myNick);
-		StartCoroutine(Net_ST.I.OFF_Load(_data, () =>
+		StartCoroutine(Net_ST.I.OFF_Save(_data, () =>
 		{
 			// OXO : 닉네임 저장함수
 			string _str = "[닉네임이 제대로 저장되었나, 확인해보세요]";
@@ -1243,7 +1245,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		}
 
 		GameObject _popup = Make_Popup(m_PopupShop);
-		_popup.GetComponent<ScriptPopupShopLite>().Link_Label(m_Gem);
+		if (_popup != null) _popup.GetComponent<ScriptPopupShopLite>().Link_Label(m_Gem);
 	}
 
 	public void Show_Option()
@@ -1271,7 +1273,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		if (m_RewardBox_Time == null || m_RewardBox_Per.GetAnimationID() != 40009) return;
 
 		GameObject _popup = Make_Popup(m_PopupGacha);
-		_popup.GetComponent<ScriptPopupGacha>().Init("동영상 뽑기 (바꿔줄것)", "normal");
+		if (_popup != null) _popup.GetComponent<ScriptPopupGacha>().Init("동영상 뽑기 (바꿔줄것)", "normal");
 	}
 
 
@@ -1809,9 +1811,9 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         try
         {
 			var rank = int.Parse(rankStr.Split(':')[0]);
-			if (rank == 1) m_rank_now.text = "1st";
-			else if (rank == 2) m_rank_now.text = "2nd";
-			else if (rank == 3) m_rank_now.text = "3rd";
+			if (rank % 10 == 1 && rank % 100 != 11) m_rank_now.text = rank + "st";
+			else if (rank % 10 == 2 && rank % 100 != 12) m_rank_now.text = rank + "nd";
+			else if (rank % 10 == 3 && rank % 100 != 13) m_rank_now.text = rank + "rd";
 			else m_rank_now.text = rank + "th";
         }
         catch (Exception)

@@ -201,6 +201,7 @@ public class ScriptPopupAchievement : MonoBehaviour, MonoBehaviour_Event
             var normal = childTS.Find("Normal");
             var allCleared = childTS.Find("AllCleared");
             int nowLevel = achiItem.NowLevel;
+            childTS.GetComponent<UIMessageEvent>().SetFunc(key, null);
 
             // Fully cleared achievements hide the progress area entirely, so AchiCounts is never
             // indexed past MaxLevel here.
@@ -208,13 +209,13 @@ public class ScriptPopupAchievement : MonoBehaviour, MonoBehaviour_Event
             {
                 normal.gameObject.SetActive(false);
                 allCleared.gameObject.SetActive(true);
-                childTS.GetComponent<UISprite>().spriteName = "box_quest_notyet";
+                childTS.GetComponent<UISprite>().spriteName = "box_quest_complete";
             }
             else
             {
                 normal.gameObject.SetActive(true);
                 allCleared.gameObject.SetActive(false);
-                childTS.GetComponent<UISprite>().spriteName = "box_quest_complete";
+                childTS.GetComponent<UISprite>().spriteName = "box_quest_notyet";
                 
                 //맥스값 갯수만큼 X 아이콘 표시
                 var markParent = normal.Find("Count");

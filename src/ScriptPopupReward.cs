@@ -33,9 +33,9 @@ public class ScriptPopupReward : UnityEngine.MonoBehaviour
         {
             this.m_Ok_return = _Ok_return;
             EventDelegate eventDelegate = new EventDelegate(_sender, _Ok_method);
-            // Binds the OK delegate's first parameter to the m_Ok_return field of a ScriptPopupOk
-            // on this object. The same delegate is also fired by tapping the shadow.
-            eventDelegate.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
+            // Binds the OK delegate's first parameter to this popup's m_Ok_return field. The same
+            // delegate is also fired by tapping the shadow.
+            eventDelegate.parameters[0].obj = this;
             eventDelegate.parameters[0].field = "m_Ok_return";
             EventDelegate.Add(this.m_BtnOk.GetComponent<UIButton>().onClick, eventDelegate);
             EventDelegate.Add(this.m_sprite_shadow.GetComponent<UIEventTrigger>().onClick, eventDelegate);

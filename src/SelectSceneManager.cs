@@ -235,7 +235,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
         ActiveChapterSideArrowButtons();
 
-        m_chapterGridTF.GetComponent<UICenterOnChild>().onCenter += (GameObject centeredObject) =>
+        m_chapterGridTF.GetComponent<UICenterOnChild>().onCenter = (GameObject centeredObject) =>
         {
             if (m_lastCenteredChapterObj == centeredObject)
                 return;
@@ -467,7 +467,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
         UICenterOnChild centerOnChild = m_stageGridTF.GetComponent<UICenterOnChild>();
         centerOnChild.BlockStartReposition();
-        centerOnChild.onCenter += (GameObject centeredObject) =>
+        centerOnChild.onCenter = (GameObject centeredObject) =>
         {
             if (int.TryParse(centeredObject.name, out SelectSceneInfo.CurrentStagePageIndex))
                 ActiveStageSideArrowButtons();

@@ -37,7 +37,7 @@ public static class StageInfo
 
         try
         {
-            result = (int)char.GetNumericValue(datas[stageNum - 1]);
+            result = int.Parse(datas[stageNum - 1].ToString());
         }
         catch (Exception)
         {            

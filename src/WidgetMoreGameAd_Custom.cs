@@ -184,8 +184,9 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 			_result.m_msg_receive.NextToken();
 			string _ver_new = _result.m_msg_receive.NextToken();
 			string _ver_old = Net_ST.I.LOADTEXT("OFFERWALL_VER", string.Empty);
-			// The full list is fetched only when the server version differs from the saved one.
-			_is_new = _ver_old != _ver_new;
+			// The full list is fetched only when the server answered with a version other than the
+			// saved one; a failed request keeps the cached list.
+			_is_new = _result.IsError == Net_ST.ERROR_TYPE.NONE && _ver_old != _ver_new;
 			
 			if (_is_new)
 			{
@@ -338,9 +339,8 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 	
 	public void Click_URL(GameObject _val_1)
 	{
-		// The tapped object's name must be a key in m_dicProduct, else this throws; the template
-		// row has no entry.
-		string url = m_dicProduct[_val_1.name];
+		// The template row has no entry in m_dicProduct and opens nothing.
+		m_dicProduct.TryGetValue(_val_1.name, out string url);
 		
 		// Placeholder entries marked "comingsoon" open nothing.
 		if (string.IsNullOrEmpty(url) || url.ToLower().Contains("comingsoon")) return;

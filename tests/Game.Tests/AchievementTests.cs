@@ -78,11 +78,11 @@ namespace Game.Tests
         [Fact]
         public void Saved_progress_comes_back_at_start_and_a_row_pays_once_a_level()
         {
-            Net_ST.I.SAVETEXT("OFF_achiev_info", "{\"version\":\"1\",\"AchiInfo\":[{\"Data\":\"1#0#99\"},{\"Data\":\"8#1#12\"},{\"Data\":\"10#3#60\"}]}");
+            Net_ST.I.SAVETEXT("OFF_achiev_info", "{\"version\":\"1\",\"AchiInfo\":[{\"Data\":\"1#0#99\"},{\"Data\":\"8#1#12\"},{\"Data\":\"9#2#10\"},{\"Data\":\"10#3#60\"}]}");
             var main = Boot();
 
             // 스테이지 클리어는 저장값이 아니라 클리어 수에서 다시 센다
-            Assert.Equal("1", Badge(main));
+            Assert.Equal("2", Badge(main));
             Tap<SceneMain>(m => m.Show_AchiPopup());
             Assert.Equal("0 / 10", Gauge(0));
             Assert.Equal("10 / 10", Gauge(7));
@@ -97,6 +97,14 @@ namespace Game.Tests
             Claim(7);
             Assert.Null(The<ScriptPopupReward>());
             Assert.Equal(10, Net_ST.I.INVEN_GEM);
+
+            // The last level pays once; the row then shows all cleared and a tap pays nothing.
+            Claim(8);
+            Back();
+            Assert.True(Rows()[8].transform.Find("AllCleared").gameObject.activeSelf);
+            Claim(8);
+            Assert.Null(The<ScriptPopupReward>());
+            Assert.Equal(60, Net_ST.I.INVEN_GEM);
             Back();
             Assert.Null(Badge(main));
         }

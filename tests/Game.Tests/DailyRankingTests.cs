@@ -108,6 +108,12 @@ namespace Game.Tests
             Assert.EndsWith("Rank : No.2", Label("m_RankingRewardText"));
             Assert.Equal(1, GameServer.Inspect(s => s.Accounts[Uid("me")].Mails.Count));
 
+            // A claim the server keeps refusing gives up and takes the loading cover away.
+            GameServer.Maintenance("check");
+            Tap<RankingManager>(r => r.GetRewardButtonClicked());
+            StepUntil(() => !The<RankingManager>().transform.Find("tempLoadingObj").gameObject.activeSelf);
+            GameServer.Maintenance(null);
+
             Tap<RankingManager>(r => r.GetRewardButtonClicked());
             StepUntil(() => Label("m_my_nick") == "me");
             Assert.Null(Label("m_RankingRewardVal"));
@@ -189,7 +195,7 @@ namespace Game.Tests
             Tap<ScriptPopupOk>(p => p.Button_OK());
             StepUntil(() => SceneController.GetInstance().CurrentScene == SceneController.SceneList.MainMenu && !SceneController.IsLoading);
             GameServer.Maintenance(null);
-            Assert.Equal(0, PlayerInfo.OfflineRankScore);
+            Assert.Equal(30, PlayerInfo.OfflineRankScore);
             Assert.Equal("", GameServer.Inspect(s => s.Accounts[Uid("me")].Get("score_week")));
         }
 

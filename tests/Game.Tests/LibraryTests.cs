@@ -28,7 +28,7 @@ namespace Game.Tests
         [Fact]
         public void Progress_saved_by_an_older_version_is_read_at_start()
         {
-            var counts = Enumerable.Range(1, ChapterList.GetChapterCount()).Select(id => id == 1 ? 5 : id == 2 ? 3 : -1);
+            var counts = new[] { 5, 3, -1 };
             Net_ST.I.SAVETEXT("OFF_chapter_info", "{\"ChapterInfo\":[" + string.Join(",", counts.Select(c => "{\"ClearCount\":" + c + "}")) + "],\"AllClearCount\":99}");
             Net_ST.I.SAVETEXT("OFF_stage_info", "{\"StarCount\":[{\"ChapterId\":1,\"CountList\":[{\"Num\":1,\"Val\":3},{\"Num\":3,\"Val\":2}]}]}");
             Net_ST.I.SAVETEXT("OFF_achiev_info", "{\"version\":\"1\",\"AchiInfo\":[{\"Data\":\"7#0#12\"},{\"Data\":\"bad\"},{\"Data\":\"99#1#1\"},{\"Data\":\"8#1#4\"}]}");
@@ -38,6 +38,8 @@ namespace Game.Tests
             Assert.Equal("8/8000", Label("m_stage_now"));
             Assert.Equal(3, PlayerInfo.GetClearCount(2));
             Assert.Equal(-1, PlayerInfo.GetClearCount(3));
+            // Chapters the older data has no entry for stay locked.
+            Assert.Equal(-1, PlayerInfo.GetClearCount(4));
             Assert.Equal("302", StageInfo.GetStarCountFullData(1));
             string achievements = ScriptPopupAchievement.ToJsonString();
             Assert.Contains("\"7#0#12\"},{\"Data\":\"8#1#4\"", achievements);

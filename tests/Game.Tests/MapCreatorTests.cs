@@ -9,9 +9,14 @@ namespace Game.Tests
     {
         static MapData Generate(ChapterList.Chapter chapter, int stage)
         {
+            return Generate(chapter.GetMapData(stage - 1), stage);
+        }
+
+        static MapData Generate(ChapterList.ChapterMapData data, int stage)
+        {
             var creator = new GameObject("MapCreator").AddComponent<MapCreator>();
             MapData map = null;
-            creator.StartCoroutine(creator.CreateMapByData(chapter.GetMapData(stage - 1), stage, result => map = result));
+            creator.StartCoroutine(creator.CreateMapByData(data, stage, result => map = result));
             StepUntil(() => map != null);
             return map;
         }
@@ -69,6 +74,16 @@ namespace Game.Tests
             Assert.All(early, m => Assert.False(m.HasFakePiece));
             Assert.Contains(late, m => m.HasFakePiece);
             Assert.Contains(late, m => m.GetPosListWithTarget(-2).Count > early.Max(e => e.GetPosListWithTarget(-2).Count));
+        }
+
+        [Fact]
+        public void A_map_asking_for_more_cells_than_its_start_side_can_reach_still_finishes()
+        {
+            var data = new ChapterList.ChapterMapData { ParentChapter = ChapterList.GetChapter(1), MinBlock = 25, MaxBlock = 25, MinCenterSize = 1, MapMaxWidth = 5, MapMaxHeight = 5, MinPiece = 2, MaxPiece = 2, FakePieceStage = 99, BlankBlockStage = 99 };
+            var types = Enumerable.Range(1, 12).Select(s => Generate(data, s).MapCreateType).ToList();
+
+            Assert.Contains(MapCreator.MapCreateType_Base.LeftStart, types);
+            Assert.Contains(MapCreator.MapCreateType_Base.RightStart, types);
         }
     }
 }
