@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The achievements popup and the progress that feeds it (J20, J21).</summary>
+    /// <summary>The achievements popup and the progress that feeds it.</summary>
     public class AchievementTests : GameTest
     {
         /// <summary>The main menu's badge: its count, or null while it is hidden.</summary>

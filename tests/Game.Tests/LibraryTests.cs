@@ -12,7 +12,7 @@ using Dir = GlobalDefine.Direction;
 
 namespace Game.Tests
 {
-    /// <summary>The library-like jobs, called as the game's own callers call them.</summary>
+    /// <summary>The library-like parts of the game, called as the game's own callers call them.</summary>
     public class LibraryTests : GameTest
     {
         sealed class Sender : MonoBehaviour
@@ -23,7 +23,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J59 : 진행 정보
+        // 진행 정보
         //============================================================
         [Fact]
         public void Progress_saved_by_an_older_version_is_read_at_start()
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J60 : 육각 격자
+        // 육각 격자
         //============================================================
         static readonly Dir[] Around = { Dir.Up, Dir.RightUp, Dir.RightDown, Dir.Down, Dir.LeftDown, Dir.LeftUp };
 
@@ -116,7 +116,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J61, J62 : 테이블, 번역
+        // 테이블, 번역
         //============================================================
         [Fact]
         public void Tables_find_rows_by_key_even_across_line_breaks_and_texts_are_translated()
@@ -147,7 +147,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J63, J64 : 팝업, 뒤로 가기
+        // 팝업, 뒤로 가기
         //============================================================
         [Fact]
         public void Popups_sit_above_their_parent_and_answer_their_sender()
@@ -183,7 +183,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J65 : 파일
+        // 파일
         //============================================================
         [Fact]
         public void A_data_file_in_the_persistent_folder_wins_over_the_shipped_one()
@@ -200,7 +200,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J66, J67 : HTTP 응답, 요청
+        // HTTP 응답, 요청
         //============================================================
         [Fact]
         public async Task Requests_are_read_and_answered_over_loopback()
@@ -247,7 +247,7 @@ namespace Game.Tests
         }
 
         //============================================================
-        // J71 : 오브젝트 풀
+        // 오브젝트 풀
         //============================================================
         [Fact]
         public void The_pool_grows_one_at_a_time_and_reuses_what_it_holds()

@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J1_a_first_start_joins_and_a_second_logs_in_with_the_same_account_or_plays_offline()
+        public void A_first_start_joins_and_a_second_logs_in_with_the_same_account_or_plays_offline()
         {
             var main = Boot(online: true);
             string uid = Net_ST.I.LOADTEXT("LOGIN_UID", "");
@@ -47,7 +47,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J2_terms_are_asked_once_in_korean_and_refusing_them_goes_back_to_the_first_scene()
+        public void Terms_are_asked_once_in_korean_and_refusing_them_goes_back_to_the_first_scene()
         {
             Application.systemLanguage = SystemLanguage.Korean;
             try
@@ -72,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_the_next_start_shows_the_saved_clears_and_badges()
+        public void The_next_start_shows_the_saved_clears_and_badges()
         {
             Boot();
             StartStage(0, 0);
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_online_the_rank_label_shows_the_server_rank()
+        public void Online_the_rank_label_shows_the_server_rank()
         {
             Boot(online: true);
             Tap<SceneMain>(m => m.Show_Ranking());
@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J4_the_rate_prompt_comes_once_after_ten_clears()
+        public void The_rate_prompt_comes_once_after_ten_clears()
         {
             Net_ST.I.SAVETEXT("Player_AllClearCount", "10");
             Boot();
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J5_the_weekly_gift_is_booked_on_a_first_start_and_paid_on_a_start_after_it()
+        public void The_weekly_gift_is_booked_on_a_first_start_and_paid_on_a_start_after_it()
         {
             Boot();
             var booked = new Dictionary<string, string> { { "last_week", "0" } };
@@ -126,7 +126,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_J8_J9_play_daily_quests_and_ranking_open_their_screens()
+        public void Play_daily_quests_and_ranking_open_their_screens()
         {
             Boot();
             Tap<SceneMain>(m => m.Show_Tutorial());
@@ -147,7 +147,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_a_nickname_too_short_banned_or_taken_is_refused_and_a_good_one_opens_the_ranking()
+        public void A_nickname_too_short_banned_or_taken_is_refused_and_a_good_one_opens_the_ranking()
         {
             Boot(online: true);
             Tap<SceneMain>(m => m.Show_Ranking());
@@ -172,7 +172,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_J24_options_and_the_popups_without_scripts_close_and_the_menu_opens_the_next()
+        public void Options_and_the_popups_without_scripts_close_and_the_menu_opens_the_next()
         {
             Boot();
             foreach (var open in new Action<SceneMain>[] { m => m.Show_Option(), m => m.Show_Mail(), m => m.Show_Inven(), m => m.Show_Coupon() })
@@ -190,7 +190,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J25_the_notifications_toggle_cancels_the_weekly_reminders_and_schedules_them_again()
+        public void The_notifications_toggle_cancels_the_weekly_reminders_and_schedules_them_again()
         {
             Boot();
             Tap<SceneMain>(m => m.Show_Option());
@@ -203,7 +203,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_a_suggestion_reaches_the_server_and_J26_a_refused_sign_in_shows_its_failure()
+        public void A_suggestion_reaches_the_server_and_a_refused_sign_in_shows_its_failure()
         {
             Boot(online: true);
             Tap<SceneMain>(m => m.Show_SandMail());
@@ -218,7 +218,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J27_reward_boxes_and_the_gacha_go_through_the_rewarded_ad_and_the_menu_answers_after()
+        public void Reward_boxes_and_the_gacha_go_through_the_rewarded_ad_and_the_menu_answers_after()
         {
             Boot(online: true);
             Tap<SceneMain>(m => m.Show_Gacha_Time());
@@ -239,7 +239,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J30_J31_the_banner_starts_and_the_back_key_asks_to_quit()
+        public void The_banner_starts_and_the_back_key_asks_to_quit()
         {
             var logs = new List<string>();
             Application.logMessageReceived += (text, trace, type) => logs.Add(text);
@@ -256,7 +256,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J32_a_pushed_alert_slides_in_and_server_codes_show_their_popups()
+        public void A_pushed_alert_slides_in_and_server_codes_show_their_popups()
         {
             Boot(online: true);
             GameServer.Alert("점검 예정");
@@ -276,7 +276,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J57_the_server_paces_the_ads()
+        public void The_server_paces_the_ads()
         {
             Boot(online: true);
             GameServer.SetPublic("banner_time", "2:45");

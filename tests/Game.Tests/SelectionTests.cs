@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J34_the_shell_counts_stars_opens_the_shop_and_goes_home_with_the_back_key_or_the_button()
+        public void The_shell_counts_stars_opens_the_shop_and_goes_home_with_the_back_key_or_the_button()
         {
             Boot();
             Tap<SceneMain>(m => m.Show_Tutorial());
@@ -56,7 +56,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J35_chapters_are_paged_by_class_with_their_tabs_arrows_and_clear_counts()
+        public void Chapters_are_paged_by_class_with_their_tabs_arrows_and_clear_counts()
         {
             Boot();
             StartStage(0, 0);
@@ -86,7 +86,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J36_a_chapter_opened_by_clears_stays_locked_below_its_price_and_opens_at_it()
+        public void A_chapter_opened_by_clears_stays_locked_below_its_price_and_opens_at_it()
         {
             Net_ST.I.SAVETEXT("Player_AllClearCount", "14");
             Boot();
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J37_a_chapter_bought_with_enough_stars_opens_and_too_few_offers_the_shop()
+        public void A_chapter_bought_with_enough_stars_opens_and_too_few_offers_the_shop()
         {
             Boot();
             Net_ST.I.INVEN_GEM = 100;
@@ -127,7 +127,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J38_stage_pages_show_cleared_open_and_locked_stages_and_the_page_is_kept_after_a_game()
+        public void Stage_pages_show_cleared_open_and_locked_stages_and_the_page_is_kept_after_a_game()
         {
             PlayerInfo.SetClearCount(1, 30);
             StageInfo.SetStarCountFullData(1, "3" + new string('1', 29));
@@ -160,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J68_a_second_scene_switch_while_one_is_loading_is_ignored()
+        public void A_second_scene_switch_while_one_is_loading_is_ignored()
         {
             Boot();
             var controller = SceneController.GetInstance();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The star shop (J11 to J19), played from the main menu.</summary>
+    /// <summary>The star shop, played from the main menu.</summary>
     public class ShopTests : GameTest
     {
         static ScriptPopupShopLite Shop()
