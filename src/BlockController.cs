@@ -112,7 +112,7 @@ public class BlockController : MonoBehaviour
 
     public void SetOrgPositionNow()
     {
-        m_zeroPosition = (Vector2)transform.localPosition;
+        m_zeroPosition = transform.localPosition;
     }
 
     public HexaBlock CreateBlockAt(int x, int y,

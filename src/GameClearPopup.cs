@@ -506,7 +506,7 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
         scoreIndex = 0;
         while (scoreIndex < scoreList.Count)
         {
-            if (GameManager.NowTime <= (int)scoreList[scoreIndex])
+            if (GameManager.NowTime <= scoreList[scoreIndex])
             {
                 break;
             }
@@ -568,7 +568,7 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
                 lastRank = -1;
             }
 
-            Net_ST.I.Call_PrivateValSet((MonoBehaviour_Event)this, "cs_msg", "a_S : " + timerInfo.TimeReward[scoreIndex]
+            Net_ST.I.Call_PrivateValSet(this, "cs_msg", "a_S : " + timerInfo.TimeReward[scoreIndex]
                     + " + " + PlayerInfo.OfflineRankScore + " / N : " + PlayerInfo.RankingScore);
             // Scores banked while offline are added to this run's score and then reset, so they
             // are sent only once.

@@ -576,7 +576,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         {
             // Each tick's x is its point as a fraction of the start time across the bar; for
             // example a point of 30 with a start time of 60 gives 0.5 * 197.5 - 82.5 = 16.25.
-            positions.Add(((float)points[i]) / startTime);
+            positions.Add(points[i] / startTime);
 
             tempVector2.x = positions[i] * width + left;
             tempVector2.y = yPos;

@@ -198,7 +198,7 @@ public static class GlobalDefine
 
     public static float LerpValue(float targetValue, float valueMin, float valueMax, float targetMin, float targetMax)
     {
-        float returnValue = (float)(targetValue - valueMin) / (float)(valueMax - valueMin);
+        float returnValue = (targetValue - valueMin) / (valueMax - valueMin);
 
         return (targetMax - targetMin) * returnValue + targetMin;
     }

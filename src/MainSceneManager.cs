@@ -233,7 +233,7 @@ public class MainSceneManager : MonoBehaviour, SceneController.ISceneHandler {
 
     private GameObject Make_Popup(GameObject _Prefab)
     {
-        GameObject OBJ = Instantiate(_Prefab, m_PopupParent.transform, false) as GameObject;
+        GameObject OBJ = Instantiate(_Prefab, m_PopupParent.transform, false);
         OBJ.SetActive(true);
         OBJ.transform.localScale = m_PopupParent.transform.localScale;
         return OBJ;

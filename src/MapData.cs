@@ -134,7 +134,7 @@ public class MapData
         {
             for (int j = 0; j < m_height; j++)
             {
-                if ((int)MapBlockType.AnyPieceBlocks == (int)targetBlockType)
+                if ((int)MapBlockType.AnyPieceBlocks == targetBlockType)
                 {
                     if (m_mapArray[i, j] > 0)
                         posList.Add(new PositionData(i, j));
@@ -159,7 +159,7 @@ public class MapData
         {
             for (int j = 0; j < m_height; j++)
             {
-                if ((int)MapBlockType.AnyPieceBlocks == (int)targetBlockType)
+                if ((int)MapBlockType.AnyPieceBlocks == targetBlockType)
                 {
                     if (m_mapArray[i, j] <= 0)
                         posList.Add(new PositionData(i, j));

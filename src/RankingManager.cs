@@ -56,7 +56,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
         tabScr.SetText("Weekly");
         tabScr.ChangeText = false;
         tabScr.SetActive(true);
-        ((MonoBehaviour)tabScr).GetComponent<UIMessageEvent>().SetFunc(0, OnTabClicked);
+        tabScr.GetComponent<UIMessageEvent>().SetFunc(0, OnTabClicked);
 
         Instantiate(m_chapterTabLinePrefab, m_chapterTabTable, false);
 
@@ -65,7 +65,7 @@ public class RankingManager : MainSceneManager.SubSceneManagerBase, MonoBehaviou
         tabScr.SetText("Best");
         tabScr.ChangeText = false;
         tabScr.SetActive(false);
-        ((MonoBehaviour)tabScr).GetComponent<UIMessageEvent>().SetFunc(1, OnTabClicked);
+        tabScr.GetComponent<UIMessageEvent>().SetFunc(1, OnTabClicked);
 
         m_chapterTabTable.GetComponent<UITable>().Reposition();
     }

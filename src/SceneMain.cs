@@ -1642,7 +1642,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 			return null;
 		}
 
-		GameObject _popup = GameObject.Instantiate(_Prefab) as GameObject;
+		GameObject _popup = GameObject.Instantiate(_Prefab);
 		_popup.SetActive(true);
 		_popup.transform.parent			= m_PopupParent.transform;
 		_popup.transform.localScale		= m_PopupParent.transform.localScale;
@@ -1752,7 +1752,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
                 {
 					Dictionary<string, string> addGem = new Dictionary<string, string>();
 					addGem.Add("last_week", rew.Ticks.ToString());
-					addGem.Add("gem", ((int)Net_ST.I.INVEN_GEM + GlobalDefine.Public_Push_Reward).ToString());
+					addGem.Add("gem", (Net_ST.I.INVEN_GEM + GlobalDefine.Public_Push_Reward).ToString());
 					StartCoroutine(Net_ST.I.OFF_Save(addGem, () =>
 					{
 						IXVIRO.I.PopupOk(this, m_PopupParent.transform, IXVIRO.I.Trans("보상 받기"), GlobalDefine.Public_Push_Reward + IXVIRO.I.Trans(" Stars"));

@@ -106,7 +106,7 @@ public class ScriptPopupRanking_Detail : MonoBehaviour
                 // As in the main popup, only the first pair that resolves fills the row. A row
                 // with no resolved pair is still added with its labels unchanged.
                 var sub_data = msg.NextToken().Split(',');
-                var item = GameObject.Instantiate(m_row_info) as GameObject;
+                var item = GameObject.Instantiate(m_row_info);
                 foreach (var sub_pair in sub_data)
                 {
                     var id_str = sub_pair.Split(':')[0];

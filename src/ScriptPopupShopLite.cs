@@ -275,12 +275,12 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 
 				GameObject temp = null;
 				if (table_Type.Contains(IXVIRO.I.Table_Text("item", 1, Row))) {
-					temp = Instantiate(m_RowBase_item) as GameObject;
+					temp = Instantiate(m_RowBase_item);
 					temp.transform.parent = m_shop_0_item_table.transform;
 					temp.transform.localScale = m_shop_0_item_table.transform.localScale;
 				}
 				else {
-					temp = Instantiate(m_RowBase_item) as GameObject;
+					temp = Instantiate(m_RowBase_item);
 					temp.transform.parent = m_shop_0_item_table.transform;
 					temp.transform.localScale = m_shop_0_item_table.transform.localScale;
 				}
@@ -344,7 +344,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 					continue;
 				}
 
-				GameObject temp = Instantiate(m_RowBase_event) as GameObject;
+				GameObject temp = Instantiate(m_RowBase_event);
 				temp.transform.parent = m_shop_0_item_table.transform;
 				temp.transform.localScale = m_shop_0_item_table.transform.localScale;
 
@@ -568,7 +568,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 			return;
 		}
 
-		GameObject new_info = Instantiate(m_ShopDetail_Pakage) as GameObject;
+		GameObject new_info = Instantiate(m_ShopDetail_Pakage);
 		new_info.SetActive(true);
 		new_info.transform.parent = this.transform;
 		new_info.transform.localScale = this.transform.localScale;

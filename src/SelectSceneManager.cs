@@ -757,7 +757,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
 
     GameObject Make_Popup(GameObject _Prefab, bool _isMust = false)
     {
-        GameObject temp = (GameObject)GameObject.Instantiate(_Prefab);
+        GameObject temp = GameObject.Instantiate(_Prefab);
         temp.SetActive(true);
         temp.transform.parent = m_popupParent.transform;
         temp.transform.localScale = m_popupParent.transform.localScale;

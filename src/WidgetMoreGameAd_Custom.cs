@@ -258,7 +258,7 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 			string _key = "Item_" + i;
 			if (!m_dicRow.ContainsKey(_key))
 			{
-				GameObject _item = Instantiate(m_item_rowObj, m_item_table.transform) as GameObject;
+				GameObject _item = Instantiate(m_item_rowObj, m_item_table.transform);
 				_item.name = _key;
 				m_dicRow.Add(_key, _item);
 			}

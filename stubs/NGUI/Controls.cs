@@ -163,9 +163,8 @@ public class UIPlayTween : MonoBehaviour
             EventDelegate.Execute(onFinished);
             return;
         }
-        foreach (var tw in tweens)
+        foreach (var t in tweens)
         {
-            UITweener t = tw;
             t.m_onEnd = () => Ended(t, play);
             t.Play(forward);
         }

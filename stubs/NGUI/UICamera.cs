@@ -53,7 +53,7 @@ public class UICamera : MonoBehaviour
     /// OnDrag(delta in pixels).</summary>
     public static void Drag(Vector3 screenPoint)
     {
-        Vector2 delta = (Vector2)(screenPoint - s_lastPoint);
+        Vector2 delta = screenPoint - s_lastPoint;
         Input.mousePosition = screenPoint;
         s_lastPoint = screenPoint;
         GameObject pressed = Touch.pressed;
