@@ -191,13 +191,8 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
         }
     }
 
-    /// <summary>
-    /// loopBreak here is never read.
-    /// </summary>
     IEnumerator Clear_NormalGame()
     {
-        bool loopBreak = false;
-
         // Stages in a chapter are cleared in order, so a stored clear count at or above the
         // current stage number means this stage was cleared before.
         bool isAlreadyCleard = PlayerInfo.GetClearCount(GameInfo.CurrentBaseData.ParentChapter.Id) >= GameInfo.CurrentStageNum;
@@ -386,9 +381,6 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
     /// </summary>
     IEnumerator FlyingStarStart(int beforeCount, int nowCount, int rouletteValue)
     {
-        // waitForSec is never used.
-        WaitForUnscaledSeconds waitForSec = new WaitForUnscaledSeconds(0.3f);
-
         if (beforeCount < nowCount)
         {
             for (int i = beforeCount; i < nowCount; i++)

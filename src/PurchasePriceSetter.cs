@@ -22,9 +22,7 @@ public class PurchasePriceSetter : MonoBehaviour
     protected static void LoadPriceInfo()
     {
         string priceJson = FileIOManager.ReadTextFile("InAppPrice", ".json");
-        JSONNode parsedJsonNode = JSON.Parse(priceJson);
-
-        var container = parsedJsonNode;
+        JSONNode container = JSON.Parse(priceJson);
         int count = container.Count;
         PriceList = new List<PriceBox>(count);
         for (int index = 0; index < count; index++)

@@ -164,9 +164,8 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		const float CountTime	= 0.5f;
 
 		float now				= 0;
-		const float target		= CountTime;
 
-		while (now <= target)
+		while (now <= CountTime)
 		{
 			now += Time.deltaTime;																// 시간을 누적 시키고
 

@@ -107,9 +107,7 @@ public class ScriptPopupAchievement : MonoBehaviour, MonoBehaviour_Event
         }
         
         string achiJson = FileIOManager.ReadTextFile("Achievement", ".json");
-        JSONNode parsedJsonNode = JSON.Parse(achiJson);
-
-        var container = parsedJsonNode;
+        JSONNode container = JSON.Parse(achiJson);
 
         // Each JSON entry needs a distinct Id, because Dictionary.Add throws on a duplicate key.
         int count = container.Count;

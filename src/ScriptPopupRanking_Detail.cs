@@ -95,8 +95,7 @@ public class ScriptPopupRanking_Detail : MonoBehaviour
         var msg = new MSG_paser(_text, 0);
         m_tableinfoRepaint = true;
 
-        var token = msg.NextToken();
-        var count = Int32.Parse(token);
+        var count = Int32.Parse(msg.NextToken());
         for (int i = 0; i < count; i++)
         {
             try

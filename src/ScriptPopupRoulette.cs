@@ -83,9 +83,7 @@ public class ScriptPopupRoulette : MonoBehaviour, MonoBehaviour_Event
         }
         
         string rouletteJson = FileIOManager.ReadTextFile("Roulette", ".json");
-        JSONNode parsedJsonNode = JSON.Parse(rouletteJson);
-
-        var container = parsedJsonNode;
+        JSONNode container = JSON.Parse(rouletteJson);
         int count = container.Count;
         m_percentList = new List<RoulettePercent>(count);
         for (int index = 0; index < count; index++)

@@ -145,8 +145,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event {
 			case MSG_TYPE.PAKAGE_DB: {
 					switch (_msg.NextToken()) {
 						case "db": {
-								string Temp = _msg.NextToken();
-								JsonData JSON_PAKAGE = JsonMapper.ToObject(Temp);
+								JsonData JSON_PAKAGE = JsonMapper.ToObject(_msg.NextToken());
 								DIC_JSON_PAKAGE_DB.Clear();
 								for (int i = 0, imax = JSON_PAKAGE.Count; i < imax; ++i) {
 									DIC_JSON_PAKAGE_DB.Add((string)JSON_PAKAGE[i]["pid"], JSON_PAKAGE[i]);

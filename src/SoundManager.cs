@@ -157,7 +157,6 @@ public static class SoundManager
 	{
 		string soundListData = FileIOManager.ReadTextFile ("SoundList", ".json");
 		JSONNode json = JSONNode.Parse (soundListData);
-		int count = json.Count;
 		for (int i = 0; i < json.Count; ++i)
 		{
 			// A duplicate Id in the JSON makes Add throw and stops loading the remaining entries.

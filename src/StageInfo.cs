@@ -172,9 +172,8 @@ public static void Parse(SimpleJSON.JSONNode node)
             int id = node["StarCount"][i]["ChapterId"].AsInt;
 
             SimpleJSON.JSONNode subNode = node["StarCount"][i]["Data"];
-            string result = subNode;
 
-            SetStarCountFullData(id, result);            
+            SetStarCountFullData(id, subNode);            
         }
     }
 }
