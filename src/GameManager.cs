@@ -335,7 +335,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         m_mapController.MakeAllBlocksInactive();
         m_mapController.InitializeController(m_MapBlockPrefab, BlockController.ControllerType.Map, GlobalDefine.BlockColor.None);
 
-        List<PositionData> mapBlockPosList = GameInfo.CurrentMapData.GetPosListWithOutTarget(0);
+        List<PositionData> mapBlockPosList = GameInfo.CurrentMapData.GetPosListWithOutTarget((int)MapData.MapBlockType.Empty);
         int blockCount = 0;
         foreach (var posData in mapBlockPosList)
         {
@@ -343,7 +343,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
 
             // A map cell holding -2 is drawn as a blocked cell; every other cell starts
             // uncoloured.
-            var blockState = m_mapController.CreateBlockAt(posData.x, posData.y, GameInfo.CurrentMapData.MapCenterX, GameInfo.CurrentMapData.MapCenterY, (valueOfBlock != -2) ? GlobalDefine.BlockColor.None : GlobalDefine.BlockColor.Blocked_Block);
+            var blockState = m_mapController.CreateBlockAt(posData.x, posData.y, GameInfo.CurrentMapData.MapCenterX, GameInfo.CurrentMapData.MapCenterY, (valueOfBlock != (int)MapData.MapBlockType.Blocked) ? GlobalDefine.BlockColor.None : GlobalDefine.BlockColor.Blocked_Block);
             (blockState as MapBlock).BlockId = blockCount;
             ++blockCount;
         }
@@ -1160,8 +1160,8 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         // current data without loading it again.
         switch(i)
         {
-            case 0: //Next Stage
-            case 2: //Retry
+            case (int)GameEndEventType.NextStage:
+            case (int)GameEndEventType.Retry:
                 yield return StartCoroutine(LoadMap(false));
                 break;
 
@@ -1170,7 +1170,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
                 InitializeUI();
                 break;
 
-            case 3: //Get Out
+            case (int)GameEndEventType.StageSelect:
                 GoToStageSelectScene();
                 break;
         }

@@ -107,7 +107,7 @@ public class MapCreator : MonoBehaviour {
                 // start row 2 and rows 2 to 6.
                 int tStartIdx = (mapData.MapHeight - centerBlockCount) / 2;
                 for(int i = 0; i < centerBlockCount; i++) {
-                    mapData.SetAt(0, tStartIdx + i, -1, GlobalDefine.Direction.This);
+                    mapData.SetAt(0, tStartIdx + i, (int)MapData.MapBlockType.Base, GlobalDefine.Direction.This);
                 }
 
                 bool createCheck = false;
@@ -115,7 +115,7 @@ public class MapCreator : MonoBehaviour {
                     int lastCount = lastBlocksCount;
                     for(int x = 0; x < mapData.MapWidth; x++) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
-                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
+                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked) {
                                 // Beyond the first column each normal cell only grows on about
                                 // half the passes, which keeps the spread uneven; after a pass
                                 // that placed nothing every cell gets a chance, and a second such
@@ -130,16 +130,16 @@ public class MapCreator : MonoBehaviour {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown,
                                         GlobalDefine.Direction.RightDown, GlobalDefine.Direction.RightDown,
                                         GlobalDefine.Direction.RightDown, GlobalDefine.Direction.RightDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 } else {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightUp,
                                         GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightUp,
                                         GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 }
 
                                 if(nextDirectionList.Count > 0 &&
-                                   mapData.SetAt(x, y, -1, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
+                                   mapData.SetAt(x, y, (int)MapData.MapBlockType.Base, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
                                     lastBlocksCount--;
                                 }
                             }
@@ -165,7 +165,7 @@ public class MapCreator : MonoBehaviour {
             {
                 int tStartIdx = (mapData.MapHeight - centerBlockCount) / 2;
                 for(int i = 0; i < centerBlockCount; i++) {
-                    mapData.SetAt(mapData.MapWidth - 1, tStartIdx + i, -1, GlobalDefine.Direction.This);
+                    mapData.SetAt(mapData.MapWidth - 1, tStartIdx + i, (int)MapData.MapBlockType.Base, GlobalDefine.Direction.This);
                 }
 
                 bool createCheck = false;
@@ -173,7 +173,7 @@ public class MapCreator : MonoBehaviour {
                     int lastCount = lastBlocksCount;
                     for(int x = mapData.MapWidth - 1; x >= 0; x--) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
-                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
+                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked) {
                                 // Mirror of LeftStart: growth starts at the last column and moves
                                 // left, and only that column always grows.
                                 if(x < mapData.MapWidth - 1 && createCheck == false && UnityEngine.Random.Range(0,2) == 0) {
@@ -184,16 +184,16 @@ public class MapCreator : MonoBehaviour {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
                                         GlobalDefine.Direction.LeftDown, GlobalDefine.Direction.LeftDown,
                                         GlobalDefine.Direction.LeftDown, GlobalDefine.Direction.LeftDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 } else {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftUp,
                                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftUp,
                                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 }
 
                                 if(nextDirectionList.Count > 0 &&
-                                   mapData.SetAt(x, y, -1, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
+                                   mapData.SetAt(x, y, (int)MapData.MapBlockType.Base, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
                                     lastBlocksCount--;
                                 }
                             }
@@ -219,7 +219,7 @@ public class MapCreator : MonoBehaviour {
                 int checkX = (mapData.MapWidth - 1) / 2;
                 int checkY = (mapData.MapHeight - centerBlockCount) / 2;
                 for(int i = 0; i < centerBlockCount; i++) {
-                    mapData.SetAt(checkX, checkY + i, -1, GlobalDefine.Direction.This);
+                    mapData.SetAt(checkX, checkY + i, (int)MapData.MapBlockType.Base, GlobalDefine.Direction.This);
                 }
                 // Each side gets half of the remaining count. An odd remainder loses one block,
                 // e.g. 7 gives 3 and 3.
@@ -232,7 +232,7 @@ public class MapCreator : MonoBehaviour {
                     int lastCount = leftBlockCount;
                     for(int x = checkX; x >= 0; x--) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
-                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
+                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked) {
                                 // On the pass after one that placed nothing, the random skip is
                                 // turned off so every cell gets a chance.
                                 if(createCheck == false && UnityEngine.Random.Range(0, 2) == 0) {
@@ -242,12 +242,12 @@ public class MapCreator : MonoBehaviour {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
                                         GlobalDefine.Direction.LeftDown, GlobalDefine.Direction.LeftDown,
                                         GlobalDefine.Direction.LeftDown, GlobalDefine.Direction.LeftDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 } else {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftUp,
                                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftUp,
                                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 }
 
                                 // When no sideways step is free away from the centre column, the
@@ -256,8 +256,8 @@ public class MapCreator : MonoBehaviour {
                                 // edge attached.
                                 if(nextDirectionList.Count <= 0 && x != checkX) {
                                     GlobalDefine.Direction[] extendDirections = null;
-                                    bool upCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.RightUp, -1) == MapData.CheckReturnType.Checked);
-                                    bool downCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.RightDown, -1) == MapData.CheckReturnType.Checked);
+                                    bool upCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.RightUp, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked);
+                                    bool downCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.RightDown, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked);
                                     if(upCheck && downCheck) {
                                         extendDirections = new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down };
                                     }else if(upCheck) {
@@ -266,11 +266,11 @@ public class MapCreator : MonoBehaviour {
                                         extendDirections = new GlobalDefine.Direction[] { GlobalDefine.Direction.Down };
                                     }
                                     if(extendDirections != null) { // 확장 생성
-                                        nextDirectionList = mapData.GetAllDirectionWithType(x, y, extendDirections, 0);
+                                        nextDirectionList = mapData.GetAllDirectionWithType(x, y, extendDirections, (int)MapData.MapBlockType.Empty);
                                     }
                                 }
                                 if(nextDirectionList.Count > 0 &&
-                                   mapData.SetAt(x, y, -1, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
+                                   mapData.SetAt(x, y, (int)MapData.MapBlockType.Base, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
                                     leftBlockCount--;
                                 }
                             }
@@ -300,7 +300,7 @@ public class MapCreator : MonoBehaviour {
                     int lastCount = rightBlockCount;
                     for(int x = checkX; x < mapData.MapWidth; x++) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
-                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
+                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked) {
                                 if(createCheck == false && UnityEngine.Random.Range(0, 2) == 0) {
                                     continue;
                                 }
@@ -308,18 +308,18 @@ public class MapCreator : MonoBehaviour {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown,
                                         GlobalDefine.Direction.RightDown, GlobalDefine.Direction.RightDown,
                                         GlobalDefine.Direction.RightDown, GlobalDefine.Direction.RightDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 } else {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightUp,
                                         GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightUp,
                                         GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 }
 
                                 if(nextDirectionList.Count <= 0 && x != checkX) {
                                     GlobalDefine.Direction[] extendDirections = null;
-                                    bool upCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.LeftUp, -1) == MapData.CheckReturnType.Checked);
-                                    bool downCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.LeftDown, -1) == MapData.CheckReturnType.Checked);
+                                    bool upCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.LeftUp, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked);
+                                    bool downCheck = (mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.LeftDown, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked);
                                     if(upCheck && downCheck) {
                                         extendDirections = new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down };
                                     } else if(upCheck) {
@@ -328,11 +328,11 @@ public class MapCreator : MonoBehaviour {
                                         extendDirections = new GlobalDefine.Direction[] { GlobalDefine.Direction.Down };
                                     }
                                     if(extendDirections != null) { // 확장 생성
-                                        nextDirectionList = mapData.GetAllDirectionWithType(x, y, extendDirections, 0);
+                                        nextDirectionList = mapData.GetAllDirectionWithType(x, y, extendDirections, (int)MapData.MapBlockType.Empty);
                                     }
                                 }
                                 if(nextDirectionList.Count > 0 &&
-                                   mapData.SetAt(x, y, -1, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
+                                   mapData.SetAt(x, y, (int)MapData.MapBlockType.Base, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
                                     rightBlockCount--;
                                 }
                             }
@@ -357,7 +357,7 @@ public class MapCreator : MonoBehaviour {
                 int checkX = (mapData.MapWidth - 1) / 2;
                 int checkY = (mapData.MapHeight - centerBlockCount) / 2;
                 for(int i = 0; i < centerBlockCount; i++) {
-                    mapData.SetAt(checkX, checkY + i, -1, GlobalDefine.Direction.This);
+                    mapData.SetAt(checkX, checkY + i, (int)MapData.MapBlockType.Base, GlobalDefine.Direction.This);
                 }
                 int halfOfCreateCount = lastBlocksCount / 2;
 
@@ -368,22 +368,22 @@ public class MapCreator : MonoBehaviour {
                     // width 9 gives columns 4 to 7. The left half is copied from it afterwards.
                     for(int x = checkX; x - checkX < checkX; x++) {
                         for(int y = 0; y < mapData.MapHeight; y++) {
-                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, -1) == MapData.CheckReturnType.Checked) {
+                            if(mapData.CheckDirectionIsType(x, y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.Base) == MapData.CheckReturnType.Checked) {
                                 if(createCheck == false && UnityEngine.Random.Range(0, 2) == 0) {
                                     continue;
                                 }
 
-                                nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, 0);
+                                nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, (int)MapData.MapBlockType.Empty);
                                     
                                 // Away from the centre column, vertical growth is the fallback
                                 // when neither right step is free.
                                 if(nextDirectionList.Count <= 0 && x != checkX) {
                                     nextDirectionList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down },
-                                        0);
+                                        (int)MapData.MapBlockType.Empty);
                                 }
 
                                 if(nextDirectionList.Count > 0 &&
-                                   mapData.SetAt(x, y, -1, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
+                                   mapData.SetAt(x, y, (int)MapData.MapBlockType.Base, nextDirectionList[UnityEngine.Random.Range(0, nextDirectionList.Count)]) == true) {
                                     halfOfCreateCount--;
                                 }
                             }
@@ -419,7 +419,7 @@ public class MapCreator : MonoBehaviour {
     /// once, so the loop stops early with an error log when candidates run out.
     /// </summary>
     IEnumerator CreateBlockedBlockInMap(MapData mapData, int blockCount) {
-        List<PositionData> blockList = mapData.GetPosListWithTarget(-1);
+        List<PositionData> blockList = mapData.GetPosListWithTarget((int)MapData.MapBlockType.Base);
 
         int loopWait = 0;
         while(blockCount > 0) {
@@ -435,7 +435,7 @@ public class MapCreator : MonoBehaviour {
             List<GlobalDefine.Direction> directionList = mapData.GetAllDirectionWithType(targetPos.x, targetPos.y,
                 new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down,
                 GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
-                GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, -1);
+                GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, (int)MapData.MapBlockType.Base);
             if(loopWait < 15) {
                 loopWait++;
             } else {
@@ -452,7 +452,7 @@ public class MapCreator : MonoBehaviour {
                 int targetPosX = targetPos.x;
                 int targetPosY = targetPos.y;
                 GlobalDefine.MakePosToDirection(ref targetPosX, ref targetPosY, direct);
-                List<GlobalDefine.Direction> checkDirect = mapData.GetAllDirectionWithType(targetPosX, targetPosY, GlobalDefine.GetNearDirectionValue(GlobalDefine.Direction.This), -1);
+                List<GlobalDefine.Direction> checkDirect = mapData.GetAllDirectionWithType(targetPosX, targetPosY, GlobalDefine.GetNearDirectionValue(GlobalDefine.Direction.This), (int)MapData.MapBlockType.Base);
                 // Rejects the cell if any normal neighbour would keep fewer than three normal
                 // neighbours, since that neighbour is already hemmed in by earlier blocks.
                 if(checkDirect.Count < 3) { // 2개 이하로 blank로 인해 이미 설치되있는 경우
@@ -463,17 +463,17 @@ public class MapCreator : MonoBehaviour {
             if(allCheckResult) {
                 continue;
             }
-            mapData.SetAt(targetPos.x, targetPos.y, -2, GlobalDefine.Direction.This);
+            mapData.SetAt(targetPos.x, targetPos.y, (int)MapData.MapBlockType.Blocked, GlobalDefine.Direction.This);
             blockCount--;
         }
         //특정 노말 블럭의 주변방향이 모두 블럭으로 막혔으면 BlindedBlock 으로 변경
-        blockList = mapData.GetPosListWithTarget(0);
+        blockList = mapData.GetPosListWithTarget((int)MapData.MapBlockType.Empty);
         // Cells still at 0 whose six neighbours are all normal would become holes inside the map,
         // so they are filled as blocked too.
         foreach(PositionData pos in blockList) {
-            List<GlobalDefine.Direction> directionList = mapData.GetAllDirectionWithType(pos.x, pos.y, GlobalDefine.GetNearDirectionValue(GlobalDefine.Direction.This), -1);
+            List<GlobalDefine.Direction> directionList = mapData.GetAllDirectionWithType(pos.x, pos.y, GlobalDefine.GetNearDirectionValue(GlobalDefine.Direction.This), (int)MapData.MapBlockType.Base);
             if(directionList.Count >= 6) { // 6개의 주변방향 모두 blank인 경우
-                mapData.SetAt(pos.x, pos.y, -2, GlobalDefine.Direction.This);
+                mapData.SetAt(pos.x, pos.y, (int)MapData.MapBlockType.Blocked, GlobalDefine.Direction.This);
             }
         }
     }
@@ -491,7 +491,7 @@ public class MapCreator : MonoBehaviour {
         List<int> pieceIdList = Enumerable.Range(1, pieceCreateCount).ToList();
         // 가짜 피스부터 생성
         if(createFakePieceSize > 0) {
-            blockList = mapData.GetPosListWithTarget(-1);
+            blockList = mapData.GetPosListWithTarget((int)MapData.MapBlockType.Base);
             // With a fake piece, ids 1 to n+1 are pooled and one is drawn at random for the fake.
             // The remaining n ids go to real pieces, so the fake's id is not always the last.
             pieceIdList.Add(pieceCreateCount+1);
@@ -507,10 +507,10 @@ public class MapCreator : MonoBehaviour {
                         // Each pass grows only from cells holding a piece id, and each such cell
                         // gets about a one-in-two chance per pass.
                         if((UnityEngine.Random.Range(0,2) == 1) &&
-                            mapData.CheckDirectionIsType(x,y, GlobalDefine.Direction.This, -3) == MapData.CheckReturnType.Checked) {
+                            mapData.CheckDirectionIsType(x,y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.AnyPieceBlocks) == MapData.CheckReturnType.Checked) {
                             randomDirectList = mapData.GetAllDirectionWithType(x, y, new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down,
                                 GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
-                                GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, -1);
+                                GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, (int)MapData.MapBlockType.Base);
                             if(randomDirectList.Count <= 0) {
                                 continue;
                             }
@@ -537,7 +537,7 @@ public class MapCreator : MonoBehaviour {
             // id in FakePieceId and the registered piece info keep the fake.
             blockList = mapData.GetPosListWithTarget(fakePieceId);
             foreach(PositionData pos in blockList) {
-                mapData.SetAt(pos.x, pos.y, -1, GlobalDefine.Direction.This);
+                mapData.SetAt(pos.x, pos.y, (int)MapData.MapBlockType.Base, GlobalDefine.Direction.This);
             }
             mapData.FakePieceId = fakePieceId;
         }else {
@@ -545,7 +545,7 @@ public class MapCreator : MonoBehaviour {
         }
 
         // 생성 시작점을 찾는다....
-        blockList = mapData.GetPosListWithTarget(-1);
+        blockList = mapData.GetPosListWithTarget((int)MapData.MapBlockType.Base);
         List<GlobalDefine.Direction> pieceStartCheckList = null;
         loopWait = 0;
         // Once set, this stays true for all remaining pieces, and start cells are then taken from
@@ -557,7 +557,7 @@ public class MapCreator : MonoBehaviour {
                 // dropped so each piece still gets a start cell.
                 if(blockList.Count <= 0) {
                     Debug.LogError("Cannot Create More Piece!!!!");
-                    blockList = mapData.GetPosListWithTarget(-1);
+                    blockList = mapData.GetPosListWithTarget((int)MapData.MapBlockType.Base);
                     cannotCreateMorePieceStartPoint = true;
                 }
                 int targetIdx = UnityEngine.Random.Range(0, blockList.Count);
@@ -575,7 +575,7 @@ public class MapCreator : MonoBehaviour {
                     pieceStartCheckList = mapData.GetAllDirectionWithType(targetPos.x, targetPos.y,
                         new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down,
                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
-                        GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, -3);
+                        GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, (int)MapData.MapBlockType.AnyPieceBlocks);
                     // A start cell must not touch any existing piece cell.
                     if(pieceStartCheckList.Count >= 1) { // 다른 피스와 붙어있으면 안됨
                         continue;
@@ -583,7 +583,7 @@ public class MapCreator : MonoBehaviour {
                     pieceStartCheckList = mapData.GetAllDirectionWithType(targetPos.x, targetPos.y,
                         new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down,
                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
-                        GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, -1);
+                        GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, (int)MapData.MapBlockType.Base);
                     // A start cell needs at least two normal neighbours so the piece has room to
                     // grow.
                     if(pieceStartCheckList.Count <= 1) { // 공간폭
@@ -600,15 +600,15 @@ public class MapCreator : MonoBehaviour {
         List<PositionData> nextLoopList = new List<PositionData>();
         // Cells holding a piece id are collected with -3 and grown in rounds, each round working
         // from the cells reached in the previous one.
-        blockList = mapData.GetPosListWithTarget(-3); // this : pieceData
+        blockList = mapData.GetPosListWithTarget((int)MapData.MapBlockType.AnyPieceBlocks); // this : pieceData
         while(blockList.Count > 0) {
             
 
             foreach(PositionData pos in blockList) {
-                if(mapData.CheckDirectionIsType(pos.x, pos.y, GlobalDefine.Direction.This, -3) == MapData.CheckReturnType.Checked) {
+                if(mapData.CheckDirectionIsType(pos.x, pos.y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.AnyPieceBlocks) == MapData.CheckReturnType.Checked) {
                     randomDirectList = mapData.GetAllDirectionWithType(pos.x, pos.y, new GlobalDefine.Direction[] { GlobalDefine.Direction.Up, GlobalDefine.Direction.Down,
                         GlobalDefine.Direction.LeftUp, GlobalDefine.Direction.LeftDown,
-                        GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, -1);
+                        GlobalDefine.Direction.RightUp, GlobalDefine.Direction.RightDown }, (int)MapData.MapBlockType.Base);
                     if(randomDirectList.Count >= 1) {
                         GlobalDefine.Direction direct = randomDirectList[UnityEngine.Random.Range(0, randomDirectList.Count)];
                         // Rewrites the cell with its own value toward the chosen neighbour, so the
@@ -672,7 +672,7 @@ public class MapCreator : MonoBehaviour {
     void InitPieceColorList() {
         // Colours 0 to 11 minus the four must-front ones leaves eight. Together with the
         // must-front four, each colour is used once per fill.
-        pieceColorList = Enumerable.Range(0, 12).ToList<int>();
+        pieceColorList = Enumerable.Range(0, (int)GlobalDefine.BlockColor.Useable_Color_Max).ToList<int>();
         pieceColorList.Remove(1);
         pieceColorList.Remove(2);
         pieceColorList.Remove(6);

@@ -44,6 +44,6 @@ public class PurchasePriceSetter : MonoBehaviour
         }
         
         // Language 0 shows the KRW price with a won suffix; every other language shows USD.
-        GetComponent<UILabel>().text = (IXVIRO.I.Lang_X == 0) ? (PriceList[Id].KRW + "원") : ("$ " + PriceList[Id].USD);
+        GetComponent<UILabel>().text = (IXVIRO.I.Lang_X == (int)TABLE_LANG_X.KO) ? (PriceList[Id].KRW + "원") : ("$ " + PriceList[Id].USD);
     }
 }

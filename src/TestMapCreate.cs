@@ -123,7 +123,7 @@ public class TestMapCreate : MonoBehaviour
 					m_ControllerParent.position = m_orignalPos;
 					m_ControllerParent.localScale = m_orignalScale;
 
-					var posCache = result.GetPosListWithOutTarget(0);
+					var posCache = result.GetPosListWithOutTarget((int)MapData.MapBlockType.Empty);
 					int maxCreateCount = 0;
 
 					// Every existing block controller is hidden first, so controllers left over
@@ -150,7 +150,7 @@ public class TestMapCreate : MonoBehaviour
 						var block = m_ControllerParent.GetChild(maxCreateCount).GetComponent<BlockController>();
 						// Cells passing this check show their piece colour; every other cell is
 						// drawn as a blocked block.
-						if (result.CheckDirectionIsType(each.x, each.y, GlobalDefine.Direction.This, -3) == MapData.CheckReturnType.Checked)
+						if (result.CheckDirectionIsType(each.x, each.y, GlobalDefine.Direction.This, (int)MapData.MapBlockType.AnyPieceBlocks) == MapData.CheckReturnType.Checked)
 						{
 							block.ChangeColor(result.GetPieceInfo(data).PieceColor);
 						} else
@@ -178,7 +178,7 @@ public class TestMapCreate : MonoBehaviour
 					sb.Append ("CenterHeight : ");
 					sb.AppendLine (result.MapCenterSize.ToString ());
 
-					posList = result.GetPosListWithOutTarget(0);
+					posList = result.GetPosListWithOutTarget((int)MapData.MapBlockType.Empty);
 					sb.Append ("AllBlockCount : ");
 					sb.AppendLine (posList.Count.ToString ());
 
