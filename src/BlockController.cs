@@ -123,7 +123,7 @@ public class BlockController : MonoBehaviour
         // 블럭의 육각형 오브젝트는 기본적으로 원점을 기준으로 동일한 간격으로 붙여져 있어야 한다.
         // 기준되는 간격에 변동사항이 생긴다면 큰일난다.
 
-        bool rowIsSingle = (Mathf.Abs(x) % 2) == 1;
+        bool xIsSingle = (Mathf.Abs(x) % 2) == 1;
 
         switch (m_type)
         {
@@ -132,19 +132,19 @@ public class BlockController : MonoBehaviour
                 // half-size apart, and odd columns drop by half a row. With x=1 and y=0 for a
                 // Normal block, this gives (67.5, -38).
                 position.x = HalfOfRangeOut_Normal * 1.5f * (x - centerX);
-                position.y = -(HalfOfRangeIn_Normal * (y - centerY) * 2) - (rowIsSingle ? HalfOfRangeIn_Normal : 0);
+                position.y = -(HalfOfRangeIn_Normal * (y - centerY) * 2) - (xIsSingle ? HalfOfRangeIn_Normal : 0);
                 break;
 
             case ControllerType.Map:
             case ControllerType.HintBlock:
                 position.x = HalfOfRangeOut_Map * 1.5f * (x - centerX);
-                position.y = -(HalfOfRangeIn_Map * (y - centerY) * 2) - (rowIsSingle ? HalfOfRangeIn_Map : 0);
+                position.y = -(HalfOfRangeIn_Map * (y - centerY) * 2) - (xIsSingle ? HalfOfRangeIn_Map : 0);
                 break;
 
             case ControllerType.BottomListBlock_Enable:
             case ControllerType.BottomListBlock_Disable:
                 position.x = HalfOfRangeOut_Field * 1.5f * (x - centerX);
-                position.y = -(HalfOfRangeIn_Field * (y - centerY) * 2) - (rowIsSingle ? HalfOfRangeIn_Field : 0);
+                position.y = -(HalfOfRangeIn_Field * (y - centerY) * 2) - (xIsSingle ? HalfOfRangeIn_Field : 0);
                 break;
         }
 
@@ -386,21 +386,21 @@ public class BlockController : MonoBehaviour
 
     public void Hint_ScaleTween()
     {
-        TweenScale tweenER = gameObject.GetComponent<TweenScale>();
+        TweenScale tweener = gameObject.GetComponent<TweenScale>();
         
-        if (tweenER == null)
+        if (tweener == null)
         {
-            tweenER = gameObject.AddComponent<TweenScale>();
+            tweener = gameObject.AddComponent<TweenScale>();
 
-            tweenER.from = new Vector3(1.5f, 1.5f, 1.5f);
-            tweenER.to = Vector3.one;
-            tweenER.style = UITweener.Style.Once;
-            tweenER.duration = 0.33f;
+            tweener.from = new Vector3(1.5f, 1.5f, 1.5f);
+            tweener.to = Vector3.one;
+            tweener.style = UITweener.Style.Once;
+            tweener.duration = 0.33f;
         }
 
-        tweenER.ResetToBeginning();
-        tweenER.tweenFactor = 0;
-        tweenER.PlayForward();
+        tweener.ResetToBeginning();
+        tweener.tweenFactor = 0;
+        tweener.PlayForward();
     }
 
     public void Hint_SetFlicker(bool enable)

@@ -31,8 +31,8 @@ public static class FileIOManager
 	public static void WriteTextFile(string path, string ext, string data)
 	{
 		var file        = Path.Combine(PathHelper.persistentDataPaths [0], GlobalDefine.ContentsPath + path + ext);
-		var dataFolder  = new FileInfo(file);
-		var folder      = dataFolder.Directory;
+		var fileInfo    = new FileInfo(file);
+		var folder      = fileInfo.Directory;
 
 		// The target folder is created first, since WriteAllText fails when the directory does not
 		// exist.

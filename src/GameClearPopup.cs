@@ -63,9 +63,9 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
         GlobalInputManager.AppPauseCheck = false;
         m_status_ok = false;
         //버그 방지용 데이터 서버저장
-        Dictionary<string, string> data1 = new Dictionary<string, string>();
-        data1.Add("cs_msg", "Etd");
-        StartCoroutine(Net_ST.I.OFF_Save(data1));
+        Dictionary<string, string> _data = new Dictionary<string, string>();
+        _data.Add("cs_msg", "Etd");
+        StartCoroutine(Net_ST.I.OFF_Save(_data));
 
         // At most one of the normal and all-clear panels is shown, chosen by IsFinalStage. The
         // ranking panel stays hidden until Clear_RankGame has finished its server round trips.
@@ -121,12 +121,12 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
 
         // Counts the fully cleared chapters in this class. A chapter counts once its clear count
         // reaches AllStageCount, e.g. 3 of 5 chapters done gives 3.
-        int idx = 0;
-        foreach(ChapterList.Chapter t in ChapterList.GetChapterByClassType(GameInfo.CurrentBaseData.ParentChapter.ChapterClass))
+        int clearedChapterCount = 0;
+        foreach(ChapterList.Chapter chapter in ChapterList.GetChapterByClassType(GameInfo.CurrentBaseData.ParentChapter.ChapterClass))
         {
-            if(PlayerInfo.GetClearCount(t.Id) >= t.AllStageCount)
+            if(PlayerInfo.GetClearCount(chapter.Id) >= chapter.AllStageCount)
             {
-                ++idx;
+                ++clearedChapterCount;
             }
         }
 
@@ -134,16 +134,16 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
         switch(GameInfo.CurrentBaseData.ParentChapter.ChapterClass)
         {
             case ChapterClassType.Basic:
-            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Basic, idx);
+            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Basic, clearedChapterCount);
             break;
             case ChapterClassType.Difficult:
-            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Difficult, idx);
+            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Difficult, clearedChapterCount);
             break;
             case ChapterClassType.Expert:
-            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Expert, idx);
+            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Expert, clearedChapterCount);
             break;
             case ChapterClassType.Challenge:
-            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Challenge, idx);
+            ScriptPopupAchievement.SetValue_NoSendServer(ScriptPopupAchievement.AchievementType.PackageClear_Challenge, clearedChapterCount);
             break;
         }
 
@@ -488,7 +488,7 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
 
         //서버 갱신
         RankGameStageSelectInfoList.RankGameStageSelectInfo timerInfo = RankGameStageSelectInfoList.InfoList[GameInfo.RankMapIndex];
-        List<int> scoreList = timerInfo.TimeCount;
+        List<int> timeList = timerInfo.TimeCount;
 
         //현재 결과 점수 구하기
         D_Int32 scoreIndex = -1;
@@ -496,9 +496,9 @@ public class GameClearPopup : PopupBase, MonoBehaviour_Event
         // Finds the first time threshold NowTime fits under. If none fits, scoreIndex equals the
         // count and is clamped to the last reward below.
         scoreIndex = 0;
-        while (scoreIndex < scoreList.Count)
+        while (scoreIndex < timeList.Count)
         {
-            if (GameManager.NowTime <= scoreList[scoreIndex])
+            if (GameManager.NowTime <= timeList[scoreIndex])
             {
                 break;
             }

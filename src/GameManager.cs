@@ -686,21 +686,21 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
 
         BlockController targetController = m_pieceControllerPool.GetDirectComponent<BlockController>(m_pieceIdControllerMappingDic[pieceId]);
 
-        Transform movePiecePrefab = targetController.transform;
+        Transform movePieceTransform = targetController.transform;
         // Bounds are measured before the parent changes, while the piece is still laid out in its
         // list.
-        Bounds widgetBounds = NGUIMath.CalculateRelativeWidgetBounds(movePiecePrefab.parent, movePiecePrefab);
+        Bounds widgetBounds = NGUIMath.CalculateRelativeWidgetBounds(movePieceTransform.parent, movePieceTransform);
 
-        movePiecePrefab.SetParent(m_MovingPieceControllParent);
+        movePieceTransform.SetParent(m_MovingPieceControllParent);
 
-        movePiecePrefab.position = m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
-        Vector3 pos = movePiecePrefab.localPosition;
+        movePieceTransform.position = m_MainCamera.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 pos = movePieceTransform.localPosition;
         // The dragged piece is lifted above the finger by a fixed offset plus half its height, so
         // the finger does not cover it; z -200 draws it in front.
         pos += (Vector3)m_correctionValue;
         pos.y += widgetBounds.size.y * 0.5f;
         pos.z = -200f;
-        movePiecePrefab.localPosition = pos;
+        movePieceTransform.localPosition = pos;
 
         targetController.SetScale(m_mapScale);
         targetController.SetBlocksScale(0.72f);
@@ -717,7 +717,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
 
         BlockController tempMovePieceController = m_pieceControllerPool.GetDirectComponent<BlockController>(m_pieceIdControllerMappingDic[pieceId]);
 
-        Transform movePiecePrefab = tempMovePieceController.transform;
+        Transform movePieceTransform = tempMovePieceController.transform;
         // A non-null target list means the last drag position fit on the map, so the piece is
         // placed; otherwise it flies back and its field copy is enabled again when the move
         // finishes.
@@ -727,7 +727,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         if (m_lastTargetMapBlockList != null)
         {
             SoundManager.PlayEffectSound(SoundList.Sound_Effect_BlockOn);
-            movePiecePrefab.SetParent(m_MovedPieceControllParent);
+            movePieceTransform.SetParent(m_MovedPieceControllParent);
 
             tempMovePieceController.MoveToLastTarget();
 
@@ -742,7 +742,7 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
         else
         {
             SoundManager.PlayEffectSound(SoundList.Sound_Effect_BlockOff);
-            movePiecePrefab.SetParent(m_pieceOrignalParent[m_pieceIdControllerMappingDic[pieceId]]);
+            movePieceTransform.SetParent(m_pieceOrignalParent[m_pieceIdControllerMappingDic[pieceId]]);
             tempMovePieceController.MoveToZeroPosition(
                 delegate
                 {                    
@@ -753,9 +753,9 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
                 });
         }
 
-        Vector3 pos = movePiecePrefab.localPosition;
+        Vector3 pos = movePieceTransform.localPosition;
         pos.z = 200f;
-        movePiecePrefab.localPosition = pos;
+        movePieceTransform.localPosition = pos;
 
         ForceRefreshPanels(tempMovePieceController.transform);
     }
@@ -1027,8 +1027,8 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
 
             if (tempMovePieceController.gameObject.activeSelf == false) continue;
 
-            Transform movePiecePrefab = tempMovePieceController.transform;
-            movePiecePrefab.SetParent(m_pieceOrignalParent[i]);
+            Transform movePieceTransform = tempMovePieceController.transform;
+            movePieceTransform.SetParent(m_pieceOrignalParent[i]);
             tempMovePieceController.CurrentType = BlockController.ControllerType.NormalBlock;
 
             int temp = i;
@@ -1041,9 +1041,9 @@ public class GameManager : MonoBehaviour, SceneController.ISceneHandler, MonoBeh
                     tempMovePieceController.gameObject.SetActive(false);
                 });
 
-            Vector3 pos = movePiecePrefab.localPosition;
+            Vector3 pos = movePieceTransform.localPosition;
             pos.z = 0f;
-            movePiecePrefab.localPosition = pos;
+            movePieceTransform.localPosition = pos;
         }
     }
 

@@ -72,7 +72,7 @@ public class GameObjectPool : Pool<GameObject>
 	{
 		// The count is taken once before the loop; Destroy is deferred to the end of the frame, so
 		// the list stays intact until base.Clear.
-		for (int i = m_ObjectList.Count, index = 0; index < i; index++)
+		for (int count = m_ObjectList.Count, index = 0; index < count; index++)
 		{
 			UnityEngine.Object.Destroy (m_ObjectList [index]);
 		}

@@ -190,17 +190,17 @@ public static class GlobalDefine
     /// </summary>
     public static int LerpValue(int targetValue, int valueMin, int valueMax, int targetMin, int targetMax)
     {
-        float returnValue = (float)(targetValue - valueMin) / (float)(valueMax - valueMin);
+        float ratio = (float)(targetValue - valueMin) / (float)(valueMax - valueMin);
 
         // The cast truncates toward zero before targetMin is added.
-        return (int)((targetMax - targetMin) * returnValue) + targetMin;
+        return (int)((targetMax - targetMin) * ratio) + targetMin;
     }
 
     public static float LerpValue(float targetValue, float valueMin, float valueMax, float targetMin, float targetMax)
     {
-        float returnValue = (targetValue - valueMin) / (valueMax - valueMin);
+        float ratio = (targetValue - valueMin) / (valueMax - valueMin);
 
-        return (targetMax - targetMin) * returnValue + targetMin;
+        return (targetMax - targetMin) * ratio + targetMin;
     }
 
 	// 스테이지 완료문장.

@@ -321,14 +321,14 @@ public class MapData
             }
         }
 
-        var newPlateArray2 = new int[xMax + 1, yMax + 1];
+        var trimmedPlateArray = new int[xMax + 1, yMax + 1];
         for (int i = 0; i < xMax + 1; i++)
         {
             for (int j = 0; j < yMax + 1; j++)
             {
-                newPlateArray2[i, j] = m_bottomPiecePlate[i, j];
+                trimmedPlateArray[i, j] = m_bottomPiecePlate[i, j];
             }
         }
-        m_bottomPiecePlate = newPlateArray2;
+        m_bottomPiecePlate = trimmedPlateArray;
     }
 }

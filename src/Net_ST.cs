@@ -206,10 +206,10 @@ public class Net_ST
 	/// Connects to the server that GAME_SERVER_HOST and GAME_SERVER_PORT name (read again on every
 	/// call; 127.0.0.1 and 7780 when unset), on the NetSocket of "GUI_Mgr" (made when the scene has
 	/// none). Already connected there, it keeps the connection; else a new session starts, with no
-	/// login kept. _flag: connect again by itself whenever the connection is lost. _sender hears
+	/// login kept. _reconnect: connect again by itself whenever the connection is lost. _sender hears
 	/// what the server pushes until Regist_AlertForm names another form.
 	/// </summary>
-	public void Connect(bool _flag, MonoBehaviour_Event _sender)
+	public void Connect(bool _reconnect, MonoBehaviour_Event _sender)
 	{
 		string _host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST");
 		if (string.IsNullOrEmpty(_host) == true)
@@ -222,7 +222,7 @@ public class Net_ST
 			_port = DEFAULT_PORT;
 		}
 
-		m_keep = _flag;
+		m_keep = _reconnect;
 		if (_sender != null)
 		{
 			m_alertForm = _sender;
@@ -330,11 +330,11 @@ public class Net_ST
 	}
 
 	/// <summary>
-	/// Links a social id to the account logged in; _flag takes it over from another account.
+	/// Links a social id to the account logged in; _takeOver takes it over from another account.
 	/// </summary>
-	public void Call_SocialLink(MonoBehaviour_Event _sender, string _socialType, string _socialId, bool _flag)
+	public void Call_SocialLink(MonoBehaviour_Event _sender, string _socialType, string _socialId, bool _takeOver)
 	{
-		Send(_sender, MSG_TYPE.SOCIAL_LINK, _socialType, _socialId, _flag ? "1" : "0");
+		Send(_sender, MSG_TYPE.SOCIAL_LINK, _socialType, _socialId, _takeOver ? "1" : "0");
 	}
 
 	public void Call_Logout(MonoBehaviour_Event _sender)
@@ -369,12 +369,12 @@ public class Net_ST
 	}
 
 	/// <summary>
-	/// The rows from _start of the ranking _rankType; _extra names a nick whose place is told
+	/// The rows from _start of the ranking _rankType; _nick names a nick whose place is told
 	/// instead of the player's own.
 	/// </summary>
-	public void Call_RankMy(MonoBehaviour_Event _sender, string _rankType, int _start, int _length, string _extra = null)
+	public void Call_RankMy(MonoBehaviour_Event _sender, string _rankType, int _start, int _length, string _nick = null)
 	{
-		Send(_sender, MSG_TYPE.RANK_MY, _rankType, _start.ToString(), _length.ToString(), _extra ?? string.Empty);
+		Send(_sender, MSG_TYPE.RANK_MY, _rankType, _start.ToString(), _length.ToString(), _nick ?? string.Empty);
 	}
 
 	public void Call_MailList(MonoBehaviour_Event _sender, int _start, int _length)

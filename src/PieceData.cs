@@ -73,9 +73,9 @@ public class PieceData
         int posX = xMin + (xMax - xMin) / 2;
         int posY = yMin + (yMax - yMin) / 2;
 
-        foreach (var piece in m_positionList)
+        foreach (var pos in m_positionList)
         {
-            piece.SetNormalizeValue(posX, posY);
+            pos.SetNormalizeValue(posX, posY);
         }
     }
 

@@ -144,12 +144,12 @@ public static class PlayerInfo
         for(int i = 0; i < count; i++)
         {
             // This may call SetClearCount, so serializing can write storage.
-            int chapterCount = GetClearCount(chapterIds[i]);
+            int clearCount = GetClearCount(chapterIds[i]);
 
-            if (chapterCount >= 0)
+            if (clearCount >= 0)
             {
                 mainNode["ChapterInfo"][index]["Id"] = chapterIds[i].ToString();
-                mainNode["ChapterInfo"][index]["Count"].AsInt = chapterCount;
+                mainNode["ChapterInfo"][index]["Count"].AsInt = clearCount;
                 index++;
             }
         }

@@ -106,21 +106,21 @@ public class STD
 		// On the same day past 12:30 the target moves a week ahead; before then today is used.
 		if ((t.DayOfWeek == dayofWeek) && (t.Hour > 12 || (t.Hour == 12 && t.Minute >= 30))) t = t.AddDays(7); //당일 지나면 다음주로
 		while (t.DayOfWeek != dayofWeek) t = t.AddDays(1);
-		DateTime ddd = new DateTime(t.Year, t.Month, t.Day, 12, 30, 0);
+		DateTime pushTime = new DateTime(t.Year, t.Month, t.Day, 12, 30, 0);
 		
-		string _product_detail = "100 " + IXVIRO.I.Trans("별");
+		string _title = "100 " + IXVIRO.I.Trans("별");
 		string _content = IXVIRO.I.Trans("(Push) '환경설정'에서 ON/OFF 가능");
-		if (Application.platform == RuntimePlatform.IPhonePlayer) _content = _product_detail + "\r\n" + _content;
+		if (Application.platform == RuntimePlatform.IPhonePlayer) _content = _title + "\r\n" + _content;
 		
 		// Delay is in seconds from now; e.g. 2 days ahead at noon is 174600 s.
-		IXVIRO.I.Local_PUSH("weekPush0" + dayofWeek, _product_detail, _content, (int)((ddd - DateTime.Now).TotalSeconds));
+		IXVIRO.I.Local_PUSH("weekPush0" + dayofWeek, _title, _content, (int)((pushTime - DateTime.Now).TotalSeconds));
 		
 		int _week_seconds = 60 * 60 * 24 * 7;
 		
 		// Three more copies one, two and three weeks later cover four weeks until Local_Push is
 		// called again.
-		IXVIRO.I.Local_PUSH("weekPush1" + dayofWeek, _product_detail, _content, (int)((ddd - DateTime.Now).TotalSeconds) + _week_seconds);
-		IXVIRO.I.Local_PUSH("weekPush2" + dayofWeek, _product_detail, _content, (int)((ddd - DateTime.Now).TotalSeconds) + (_week_seconds * 2));
-		IXVIRO.I.Local_PUSH("weekPush3" + dayofWeek, _product_detail, _content, (int)((ddd - DateTime.Now).TotalSeconds) + (_week_seconds * 3));
+		IXVIRO.I.Local_PUSH("weekPush1" + dayofWeek, _title, _content, (int)((pushTime - DateTime.Now).TotalSeconds) + _week_seconds);
+		IXVIRO.I.Local_PUSH("weekPush2" + dayofWeek, _title, _content, (int)((pushTime - DateTime.Now).TotalSeconds) + (_week_seconds * 2));
+		IXVIRO.I.Local_PUSH("weekPush3" + dayofWeek, _title, _content, (int)((pushTime - DateTime.Now).TotalSeconds) + (_week_seconds * 3));
 	}
 }

@@ -1721,27 +1721,27 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
 		data.Add("last_week", "0");
 		StartCoroutine(Net_ST.I.OFF_Load(data, () =>
 		{
-			long curlong = 0;
+			long lastWeekTicks = 0;
 			try
 			{
-				curlong = long.Parse(data["last_week"]);
+				lastWeekTicks = long.Parse(data["last_week"]);
 			}
 			catch (Exception)
 			{
 
 			}
-			DateTime knw = new DateTime(curlong);
+			DateTime lastWeekTime = new DateTime(lastWeekTicks);
 			DateTime now = DateTime.Now;
 
 			DateTime wed = GetNearDayOfWeek(DayOfWeek.Wednesday, 12, 30);
 			DateTime sat = GetNearDayOfWeek(DayOfWeek.Saturday, 12, 30);
 
-			if (knw <= now)              // 지난 날짜
+			if (lastWeekTime <= now)              // 지난 날짜
 			{
 				now = (wed < sat ? wed : sat);              // 보상시간
 				DateTime rew = new DateTime(now.Year, now.Month, now.Day, 12, 30, 0);
 
-				if (curlong <= 0)
+				if (lastWeekTicks <= 0)
 				{
 					Dictionary<string, string> first = new Dictionary<string, string>();
 					first.Add("last_week", rew.Ticks.ToString());

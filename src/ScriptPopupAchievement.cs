@@ -184,14 +184,14 @@ public class ScriptPopupAchievement : MonoBehaviour, MonoBehaviour_Event
             var achiItem = AchiItemValueDic[key];
             
             string title = achiItem.AchiName_kr;
-            int ifIndex = achiItem.AchiName_kr.IndexOf('(');
+            int bracketIndex = achiItem.AchiName_kr.IndexOf('(');
             // For a name such as "Clear stages (100)", only the text before the space ahead of '('
             // is translated and the bracket part is appended unchanged. A '(' at index 0 would
             // give a negative Substring length and throw.
-            if (ifIndex != -1)
+            if (bracketIndex != -1)
             {
-                title = IXVIRO.I.Trans(achiItem.AchiName_kr.Substring(0, ifIndex - 1).Trim())
-                        + " " + achiItem.AchiName_kr.Substring(ifIndex);
+                title = IXVIRO.I.Trans(achiItem.AchiName_kr.Substring(0, bracketIndex - 1).Trim())
+                        + " " + achiItem.AchiName_kr.Substring(bracketIndex);
             }
             
             childTS.Find("Title").GetComponent<UILabel>().text = title;

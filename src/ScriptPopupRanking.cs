@@ -70,8 +70,8 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
     public GameObject m_ui_right_line;
     public GameObject m_ui_bottom_right_line;
 #pragma warning restore 0649
-    int m_mail_startPos = 0;
-    int m_mail_length = 0;    
+    int m_rank_startPos = 0;
+    int m_rank_length = 0;    
     bool m_tableRepaint = false;
     List<reward_obj> m_listReward = new List<reward_obj>();
     private bool m_isCurrentModeWeek = true;
@@ -147,13 +147,13 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
     }
 
     /// <summary>
-    /// The start position is kept because Parsing_Rank numbers each row as m_mail_startPos + 1 + i.
+    /// The start position is kept because Parsing_Rank numbers each row as m_rank_startPos + 1 + i.
     /// </summary>
     void LoadRank(int _startPos, int _length)
     {
-        m_mail_startPos = _startPos;
-        m_mail_length = _length;
-        Net_ST.I.Call_RankMy(this, m_click_rank_type, m_mail_startPos, m_mail_length, null);
+        m_rank_startPos = _startPos;
+        m_rank_length = _length;
+        Net_ST.I.Call_RankMy(this, m_click_rank_type, m_rank_startPos, m_rank_length, null);
     }
 
     /// <summary>
@@ -309,7 +309,7 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
                 }
 
                 var nick = msg.NextToken();
-                var rank = m_mail_startPos + 1 + i;
+                var rank = m_rank_startPos + 1 + i;
                 var point = Int32.Parse(msg.NextToken());
 
                 // Rows are matched to the local player by nickname. Any row with the same nickname

@@ -136,11 +136,11 @@ public class ScriptPopupRoulette : MonoBehaviour, MonoBehaviour_Event
         // Weighted draw: subtract each weight until the number falls inside one. For example,
         // weights 50, 30 and 20 with a draw of 65 give 65 - 50 = 15, which is below 30, so the
         // second entry wins.
-        int randIndex = UnityEngine.Random.Range(0, m_percentFullValue);
+        int randValue = UnityEngine.Random.Range(0, m_percentFullValue);
         
         for (int index = 0; index < m_percentList.Count; index++)
         {
-            if (randIndex < m_percentList[index].Probability)
+            if (randValue < m_percentList[index].Probability)
             {
                 m_targetPercent = m_percentList[index];
                 // The final angle is a fixed multi-turn spin offset by 60 degrees per entry, which
@@ -160,7 +160,7 @@ public class ScriptPopupRoulette : MonoBehaviour, MonoBehaviour_Event
                 break;
             }
             
-            randIndex -= m_percentList[index].Probability;
+            randValue -= m_percentList[index].Probability;
         }
 
         this.m_StartButton.SetActive(false);

@@ -68,7 +68,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
     List<List<Transform>> m_stageBannerObjList = new List<List<Transform>>();
     GameObject m_lastCenteredChapterObj = null;
 
-    public static SelectSceneManager fucxk = null;
+    public static SelectSceneManager Instance = null;
 
     /// <summary>
     /// MainScen 배경 임시 처리 변수
@@ -78,7 +78,7 @@ public class SelectSceneManager : MainSceneManager.SubSceneManagerBase, MonoBeha
     #region Initialize
     public override void InitializeManager(MainSceneManager mainScene, Action initCallback)
     {
-        fucxk = this;
+        Instance = this;
 
         m_mainSceneManager = mainScene;
 

@@ -70,13 +70,13 @@ public static class StageTimerDataList
     {
         // Loaded lazily on first lookup from StageTimer.json, which holds an array of objects, one
         // per quest class.
-        JSONNode rankGameInfos = JSONNode.Parse(FileIOManager.ReadTextFile("StageTimer", ".json"));
+        JSONNode timerInfos = JSONNode.Parse(FileIOManager.ReadTextFile("StageTimer", ".json"));
 
-        m_infoList = new List<StageTimerData>(rankGameInfos.Count);
+        m_infoList = new List<StageTimerData>(timerInfos.Count);
 
-        for (int i = 0; i < rankGameInfos.Count; ++i)
+        for (int i = 0; i < timerInfos.Count; ++i)
         {
-            JSONNode jsonNode = rankGameInfos[i];
+            JSONNode jsonNode = timerInfos[i];
 
             StageTimerData timerData = new StageTimerData();
 

@@ -21,7 +21,7 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 		OTHERS,
 	}
 	public float m_stopTime = 4f;
-	private float m_isScrollStop = -10f, m_dtNext = -5f;
+	private float m_pressStopTime = -10f, m_dtNext = -5f;
 	bool m_isScroll;
 	int m_moveTarget, m_moveOrigin;
 	bool m_doScroll = false;
@@ -104,9 +104,9 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 	void Update()
 	{
 		// While a press hold is counting down, scrolling and the frame animation both pause.
-		if (m_isScrollStop > 0)
+		if (m_pressStopTime > 0)
 		{
-			m_isScrollStop -= Time.unscaledDeltaTime;
+			m_pressStopTime -= Time.unscaledDeltaTime;
 			return;
 		}
 		
@@ -114,12 +114,12 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 		if (!m_doScroll && m_dicRow.Count > 0 && m_dtNext > m_stopTime)
 		{
 			m_doScroll = true;
-			int c = m_item_rowObj.GetComponent<UISprite>().width;
-			int t = (int)m_item_table.GetComponent<UITable>().padding.x;
-			m_moveOrigin = -(int)(m_item_panel.GetComponent<UIPanel>().width / 2f + t);
+			int rowWidth = m_item_rowObj.GetComponent<UISprite>().width;
+			int padding = (int)m_item_table.GetComponent<UITable>().padding.x;
+			m_moveOrigin = -(int)(m_item_panel.GetComponent<UIPanel>().width / 2f + padding);
 			// Target is one row width plus padding on both sides, scaled, left of the origin; e.g.
 			// width 116, padding 4, scale 1 gives origin - 124.
-			m_moveTarget = (int)(m_moveOrigin - (c + t * 2) * m_item_table.transform.localScale.x);
+			m_moveTarget = (int)(m_moveOrigin - (rowWidth + padding * 2) * m_item_table.transform.localScale.x);
 		}
 		else
 		{
@@ -337,10 +337,10 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 		}
 	}
 	
-	public void Click_URL(GameObject _val_1)
+	public void Click_URL(GameObject _row)
 	{
 		// The template row has no entry in m_dicProduct and opens nothing.
-		m_dicProduct.TryGetValue(_val_1.name, out string url);
+		m_dicProduct.TryGetValue(_row.name, out string url);
 		
 		// Placeholder entries marked "comingsoon" open nothing.
 		if (string.IsNullOrEmpty(url) || url.ToLower().Contains("comingsoon")) return;
@@ -360,7 +360,7 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 	public void Press_URL()
 	{
 		// A press freezes auto-scroll for 4 seconds and lets the view snap to the nearest child.
-		m_isScrollStop = 4f;
+		m_pressStopTime = 4f;
 		m_item_table.GetComponent<UICenterOnChild>().enabled = true;
 	}
 }

@@ -308,5 +308,5 @@ namespace UnityEngine.Events
 namespace UnityEngine.UI
 {
     /// <summary>The game imports this namespace but uses nothing from it.</summary>
-    internal static class Namespace { }
+    internal static class NamespaceMarker { }
 }
