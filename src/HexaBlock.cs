@@ -30,7 +30,7 @@ public class HexaBlock : MonoBehaviour
             case GlobalDefine.BlockColor.Useable_Color_Max:
                 return "block_in";
             case GlobalDefine.BlockColor.Blocked_Block:
-                // Blocked_Block shares the sprite named after Useable_Color_Max's value, 12.
+                // Blocked_Block uses the sprite named after Useable_Color_Max's value, 12.
                 return "12";
             case GlobalDefine.BlockColor.Mini_Back:
                 return "mini_back";

@@ -44,7 +44,7 @@ public class RouletteButton : MonoBehaviour
         if (setIsShow)
         {
             this.m_RouletteGauge.from = m_RouletteGauge.GetComponent<UISprite>().width;
-            // Width is proportional to fill, e.g. 50 of 100 gives 200 of the 400 px.
+            // Width is proportional to fill, e.g. 15 of 30 gives 200 of the 400 px.
             this.m_RouletteGauge.to = (int)(RouletteGaugeWidth * ((float)rouletteValue / GlobalDefine.RouletteMaxValue));
             this.m_RouletteGauge.PlayForward();
             // Reset after PlayForward restarts the width tween from its from value each time.

@@ -157,8 +157,9 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
     }
 
     /// <summary>
-    /// Message layout: text, tier count, then per tier a type token, a threshold and an
-    /// "id:count,id:count" list, and finally an optional "yyyy-MM-dd-HH" reset time.
+    /// Message layout: tier count, then per tier a type token, a threshold and an
+    /// "id:count,id:count" list, and finally an optional "yyyy-MM-dd-HH" reset time. The whole
+    /// unread text is kept first in m_reward_info.
     /// </summary>
     void Parsing_Reward(MSG_paser msg)
     {
@@ -258,8 +259,8 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
         }
         catch (Exception e)
         {
-            // A missing or unparsable token ends up here. For permanent tables the label keeps its
-            // old text.
+            // Only an unparsable time ends up here, and the label keeps its old text; a missing or
+            // empty token (a permanent table) clears the label above.
             Debug.Log("랭킹 초기화가 없는 영구테이블:" + e.Message);
         }
 

@@ -10,7 +10,7 @@ using System.Text;
 /// </summary>
 public static class StageInfo
 {
-    // CHAPTER CLEAR COUNT.
+    // CHAPTER STAR COUNT.
     private static Dictionary<string, string> m_StarCountDic = new Dictionary<string, string>();
 
     public static int GetStarCount(int chapterId, int stageNum)

@@ -79,7 +79,7 @@ public class WidgetMoreGameAd_Custom : MonoBehaviour, MonoBehaviour_Event
 				if (_texture.mainTexture != null)
 				{
 					// Height/width is the fraction of the strip one square frame covers, e.g. a
-					// 64x640 strip gives 0.1; resetting the rect shows frame 0 again.
+					// 640 wide, 64 high strip gives 0.1; resetting the rect shows frame 0 again.
 					_f_w = 1f * _texture.mainTexture.height / _texture.mainTexture.width;
 					_texture.uvRect = new Rect(0f, 0f, _f_w, 1f);
 				}
